@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using DorbeNix.Interfaces;
+using Android.Graphics;
+using Android.Media;
+using NLog;
+
+namespace VelriVel.Droid
+{
+  /// <summary>
+  /// Android implementation of IPhotoResizer that decodes JPEG or other bitmap bytes, scales them
+  /// and writes JPEG files.
+  /// </summary>
+  public class PhotoResizer_Android : IPhotoResizer
+  {
+    private readonly NLog.ILogger Logger = LogManager.GetCurrentClassLogger();
+
+    public PhotoResizer_Android()
+    {
+      Logger.Debug("Instantiating PhotoResizerAndroid...");
+    }
+
+
+    /// <summary>
+    /// This method should create a thumbnail from an image and save this Thumbnail into a file given by the path
+    /// </summary>
+    /// <param name="imageData"></param>
+    /// <param name="path"></param>
+    /// <param name="thumbnailSize"></param>
+    /// <returns></returns>
+    public async void CreateThumbnail(Byte[] imageData, String path, int thumbnailSize)
+    {
+      // async void: callers cannot await completion or observe exceptions; decoding and
+      // compression run on a thread-pool thread.
+      await Task.Run(() =>
+      {
+        Bitmap bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
+
+        Bitmap bOut = ThumbnailUtils.ExtractThumbnail(bitmap, thumbnailSize, thumbnailSize);
+
+        using (var outputStream = new FileStream(path, FileMode.Create))
+        {
+          // Thumbnails are always written at JPEG quality 50; both bitmaps are recycled before the
+          // stream is closed.
+          bOut.Compress(Bitmap.CompressFormat.Jpeg, 50, outputStream);
+
+          bitmap.Recycle();
+          bOut.Recycle();
+        }
+      });
+    }
+
+      /// <summary>
+      /// This method should resize an existing file given by the path. It should also reduce the file's size to a maximum of 200 ko.
+      /// If the optional argument thumbnail is true, the resized image should be a thumbnail and thus a square with its size equal to the optional argument thumbnailSize.
+      /// </summary>
+      /// <param name="imageData"></param>
+      /// <param name="path"></param>
+      /// <param name="thumbnail"></param>
+      /// <param name="thumbnailSize"></param>
+    public void ResizeImage(Byte[] imageData, String path, Boolean thumbnail, int thumbnailSize)
+    {
+      Bitmap originalBitmap = null;
+      Bitmap scaledBitmap = null;
+      try
+      {
+        Byte[] tempCompressedData = null;
+        float originalSize = imageData.Length;
+        int qualityMax = 100;
+        int qualityMin = 0;
+        int quality = qualityMax;
+        bool foundQuality = false;
+        var maxSize = 200 * 1024; //204800
+
+        originalBitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
+        float originalWidth = originalBitmap.Width,
+          originalHeight = originalBitmap.Height;
+        int coef = 1;
+        // Scaling applies only when the input exceeds 200 KB and thumbnail is true; otherwise coef
+        // stays 1 and dimensions are kept.
+        if (originalSize > maxSize)
+        {
+          if (originalWidth >= originalHeight)
+          {
+            // Integer division factor from the shorter side, e.g. height 3000 with thumbnailSize
+            // 300 gives coef 10, so 4000x3000 becomes 400x300.
+            coef = (int) (thumbnail ? originalHeight / thumbnailSize : coef);
+          }
+          else
+          {
+            coef = (int) (thumbnail ? originalWidth / thumbnailSize : coef);
+          }
+        }
+
+        // Integer division before the float assignment truncates, e.g. 1001/10 yields 100.
+        float tempHeight = originalBitmap.Height/coef,
+          tempWidth = originalBitmap.Width / coef;
+        scaledBitmap = Bitmap.CreateScaledBitmap(originalBitmap, (int) tempWidth, (int) tempHeight, false);
+
+        // Binary search on JPEG quality between 0 and 100; always runs at least once, so
+        // tempCompressedData is set when the loop ends.
+        while (tempCompressedData == null || (!foundQuality && qualityMin <= qualityMax))
+        {
+          // First pass tries quality 50, then halves the remaining range each time, so at most
+          // about seven compressions.
+          quality = (qualityMin + qualityMax)/2;
+          using (MemoryStream ms = new MemoryStream())
+          {
+            scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, quality, ms);
+            tempCompressedData = ms.ToArray();
+          }
+
+          // Stops early only on an exact 204800-byte result; otherwise the search ends when
+          // qualityMin passes qualityMax.
+          if (tempCompressedData.Length == maxSize && maxSize - tempCompressedData.Length < 2400)
+          {
+              foundQuality = true;
+          }
+          else if (tempCompressedData.Length < maxSize)
+          {
+              qualityMin = quality + 1;
+          }
+          else
+          {
+              qualityMax = quality - 1;
+          }
+        }
+
+        // Writes the result of the last quality tried, which may sit slightly above or below 200
+        // KB.
+        using (var outputStream = new FileStream(path, FileMode.Create))
+        {
+          outputStream.Write(tempCompressedData, 0, tempCompressedData.Length);
+        }
+
+        Logger.Debug("Old dimensions : Width : " + originalBitmap.Width + " Height: " + originalBitmap.Height);
+        Logger.Debug("New dimensions : Width : " + tempWidth + " Height: " + tempHeight);
+        Logger.Debug("qualityMin : " + qualityMin + " qualityMax: " + qualityMax);
+        Logger.Debug("Quality : " + quality);
+        Logger.Debug("Found Quality : " + foundQuality);
+        Logger.Debug("Old size : " + imageData.Length);
+        Logger.Debug("New size : " + tempCompressedData.Length);
+
+        originalBitmap.Recycle();
+        scaledBitmap.Recycle();
+      }
+      catch (Exception ex)
+      {
+        Logger.Debug(ex);
+        originalBitmap?.Recycle();
+        scaledBitmap?.Recycle();
+      }
+    }
+  }
+}

@@ -1,0 +1,49 @@
+using System.Text.RegularExpressions;
+using Xamarin.Forms;
+
+namespace DorbeNix.Behaviors
+{
+    /// <summary>
+    /// Keeps client text to at most 100 characters, letters, digits and whitespace only, by
+    /// reverting to the previous text.
+    /// </summary>
+    public class ClientEntryBehavior : Behavior<Entry>
+    {
+        protected override void OnAttachedTo(Entry bindable)
+        {
+            base.OnAttachedTo(bindable);
+            bindable.TextChanged += OnEntryTextChanged;
+        }
+
+        protected override void OnDetachingFrom(Entry bindable)
+        {
+            base.OnDetachingFrom(bindable);
+            bindable.TextChanged -= OnEntryTextChanged;
+        }
+
+        private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
+        {
+            var element = sender as Entry;
+
+            // An empty or blank field is always accepted, so clearing the entry is never blocked.
+            if (string.IsNullOrWhiteSpace(element.Text)) return;
+
+            var text = element.Text;
+
+            if (text.Length > 100)
+            {
+                element.Text = args.OldTextValue;
+            }
+            else
+            {
+                // Only the last character is tested, so a pasted string with a bad character
+                // before its end passes.
+                char lastChar = text[text.Length - 1];
+                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase))
+                {
+                    element.Text = args.OldTextValue;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Text.RegularExpressions;
+using Xamarin.Forms;
+
+namespace DorbeNix.Behaviors
+{
+    /// <summary>
+    /// Plate entry: up to 15 characters after spaces are removed, ending in a letter, digit or
+    /// whitespace.
+    /// </summary>
+    public class ImmatEntryBehavior : Behavior<Entry>
+    {
+
+        protected override void OnAttachedTo(Entry bindable)
+        {
+            base.OnAttachedTo(bindable);
+            bindable.TextChanged += OnEntryTextChanged;
+        }
+
+        protected override void OnDetachingFrom(Entry bindable)
+        {
+            base.OnDetachingFrom(bindable);
+            bindable.TextChanged -= OnEntryTextChanged;
+        }
+
+        private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
+        {
+            var element = sender as Entry;
+
+            if (string.IsNullOrWhiteSpace(element.Text)) return;
+
+            // Spaces are not counted toward the length limit, so "AB 123 CD" counts as 7.
+            var text = element.Text.Replace(" ", string.Empty);
+
+            if (text.Length > 15)
+            {
+                element.Text = args.OldTextValue;
+            }
+            else
+            {
+                // The last character of the space-stripped text is the one tested, so a trailing
+                // space checks the character before it.
+                char lastChar = text[text.Length - 1];
+                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase))
+                {
+                    element.Text = args.OldTextValue;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Text.RegularExpressions;
+using Xamarin.Forms;
+
+namespace DorbeNix.Behaviors
+{
+    /// <summary>
+    /// Mileage entry: digits only, formatted with one space before the last three digits, e.g.
+    /// "12345" becomes "12 345".
+    /// </summary>
+    public class KilometrageEntryBehavior: Behavior<Entry>
+    {
+        protected override void OnAttachedTo(Entry bindable)
+        {
+            base.OnAttachedTo(bindable);
+            bindable.TextChanged += OnEntryTextChanged;
+        }
+
+        protected override void OnDetachingFrom(Entry bindable)
+        {
+            base.OnDetachingFrom(bindable);
+            bindable.TextChanged -= OnEntryTextChanged;
+        }
+
+        private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
+        {
+            var element = sender as Entry;
+
+            if (string.IsNullOrWhiteSpace(element.Text)) return;
+
+            var text = element.Text;
+
+            // The limit includes the inserted space, so at most 6 digits fit ("999 999").
+            if (text.Length > 7)
+            {
+                element.Text = args.OldTextValue;
+            }
+            else
+            {
+                char lastChar = text[text.Length - 1];
+                // A trailing space typed by the user fails this test and is reverted.
+                if (!Regex.IsMatch(lastChar.ToString(), "[0-9]", RegexOptions.IgnoreCase) )
+                {
+                    element.Text = args.OldTextValue;
+                }
+                else
+                {
+                    var textWithEmptySpace = text.Replace(" ", "");
+                    if(textWithEmptySpace.Length > 3)
+                    {
+                        var text1 = textWithEmptySpace.Substring(0, textWithEmptySpace.Length - 3);
+                        var text2 = textWithEmptySpace.Substring(textWithEmptySpace.Length - 3);
+                        // Setting Text raises TextChanged again; the second pass yields the same
+                        // text, so it settles.
+                        element.Text = text1 + " " + text2;
+                    }
+                    else
+                    {
+                        element.Text = textWithEmptySpace;
+                    }
+                    
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DorbeNix.Interfaces
+{
+    /// <summary>
+    /// Opens the app's store listing.
+    /// </summary>
+    public interface IOpenStore
+    {
+        void OpenStore();
+    }
+}

@@ -1,0 +1,13 @@
+using SQLite;
+using DorbeNix.DataBase;
+
+namespace DorbeNix.Interfaces
+{
+    /// <summary>
+    /// Each platform supplies its own SQLite connection.
+    /// </summary>
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

@@ -1,0 +1,42 @@
+using Rg.Plugins.Popup.Extensions;
+using DorbeNix.Common;
+using DorbeNix.CustomViews;
+using DorbeNix.Models;
+using DorbeNix.Models.Vehicul;
+using DorbeNix.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DorbeNix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CommentairesPage : ContentPage
+    {
+        public CommentairesPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            if (BindingContext is EtatVehiculeViewModel viewModel)
+            {
+                if (Settings.IsConnected)
+                {
+                }
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            base.OnBackButtonPressed();
+            // This assumes BindingContext is an EtatVehiculeViewModel, as the XAML Locator binding
+            // sets it.
+            var vm = BindingContext as EtatVehiculeViewModel;
+            vm.ResetExtraButtons();
+            // The view model's result is returned as the back-press result, so true stops the
+            // platform from popping this page itself.
+            return vm.NavigateBackFromZone();
+        }
+    }
+}

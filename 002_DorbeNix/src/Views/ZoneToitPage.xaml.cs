@@ -1,0 +1,34 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using DorbeNix.ViewModels;
+using DorbeNix.Common;
+
+namespace DorbeNix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ZoneToitPage : ContentPage
+    {
+        public ZoneToitPage()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            var v = (BindingContext as EtatVehiculeViewModel);
+            if(Settings.IsConnected)
+            {
+            }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            base.OnBackButtonPressed();
+            var v = (BindingContext as EtatVehiculeViewModel);
+            // The view model's result is returned: true tells Xamarin.Forms the back press is
+            // handled, blocking default page navigation; false lets it proceed.
+            return v.NavigateBackFromZone();
+        }
+    }
+}
