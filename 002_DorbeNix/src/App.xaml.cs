@@ -101,7 +101,7 @@ namespace DorbeNix
                 };
             }
 
-            Logger.Debug("Application running on [" + DeviceInfo.Model + "] device");
+            Logger.Debug("Application running on [" + Xamarin.Essentials.DeviceInfo.Model + "] device");
         }
 
         protected override void OnStart()

@@ -97,7 +97,7 @@ namespace DorbeNix.Services
                 // A fresh rotated stream is read into memory for each write, because the resizer
                 // takes a byte array.
                 media.GetStreamWithImageRotatedForExternalStorage().CopyTo(memory);
-                var resized = DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fullpath);
+                DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fullpath);
             }
 
 
@@ -124,7 +124,7 @@ namespace DorbeNix.Services
                 {
 
                     media.GetStreamWithImageRotatedForExternalStorage().CopyTo(memory);
-                    var resized = DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fileThumbnailsPath);
+                    DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fileThumbnailsPath);
                 }
             }
                   

@@ -66,7 +66,7 @@ namespace DorbeNix.ViewModels
         /// Older iPhone models listed in ConstantList get 20 extra points of status bar height;
         /// every other model gets 0.
         /// </summary>
-        protected int _statusBarExtraHeight = (ConstantList.Model_iPhone_Old.Any(model => model.Equals(DeviceInfo.Model))) ? 20 : 0;
+        protected int _statusBarExtraHeight = (ConstantList.Model_iPhone_Old.Any(model => model.Equals(Xamarin.Essentials.DeviceInfo.Model))) ? 20 : 0;
 
         #endregion
 

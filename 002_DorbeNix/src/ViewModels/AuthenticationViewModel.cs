@@ -227,7 +227,7 @@ namespace DorbeNix.ViewModels
                                     // NavigateFirstPage only when the status code is "1".
                                     Settings.Login = null;
                                     Settings.Password = null;
-                                    Debug(userStatus);
+                                    _logger.Debug(userStatus);
 
                                     await NavigateFirstPage(false);
                                 }
@@ -245,7 +245,7 @@ namespace DorbeNix.ViewModels
                     }
                     catch (Exception exception)
                     {
-                        Debug(exception);
+                        _logger.Debug(exception);
                         // Any failure leaves the app signed out so the shortcut in
                         // AlreadyConnnectedAndCGUAccepted is not taken next time.
                         Settings.IsConnected = false;
@@ -331,7 +331,7 @@ namespace DorbeNix.ViewModels
             }
             catch (Exception exception)
             {
-                Debug(exception);
+                _logger.Debug(exception);
                 ResetSettings();
                 await Application.Current.MainPage.DisplayAlert("Identification impossible", "Veuillez réessayer ultérieurement.", "OK");
             }
@@ -378,7 +378,7 @@ namespace DorbeNix.ViewModels
             }
             catch (Exception exception)
             {
-                Debug(exception);
+                _logger.Debug(exception);
                 return false;
             }
 
