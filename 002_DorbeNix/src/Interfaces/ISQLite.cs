@@ -1,5 +1,4 @@
 using SQLite;
-using DorbeNix.DataBase;
 
 namespace DorbeNix.Interfaces
 {

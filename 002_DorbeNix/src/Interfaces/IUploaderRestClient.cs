@@ -1,5 +1,4 @@
 using DorbeNix.Models.Dto;
-using DorbeNix.Models.Validations;
 using DorbeNix.Models;
 using System.Net.Http;
 
