@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DorbeNix.Common;
+using Plugin.Media.Abstractions;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
 
@@ -401,6 +402,14 @@ namespace DorbeNix.Models
         public bool Complete => CategoriePhotos.All(c => c.SousCategories.All(s => s.NbPhotosMobile >= s.Expected));
 
         public string FormattedNomImmat => string.Format("{0} {1}", Nomclient, Immatriculation).Trim();
+
+        /// <summary>
+        /// True when the dossier already holds a photo of that file name.
+        /// </summary>
+        public bool ContainsPhoto(MediaFile media)
+        {
+            return Photos.Any(p => p.Nom == System.IO.Path.GetFileName(media.Path));
+        }
 
         /// <summary>
         /// Counts the dossier's photos, back-office entries included, per category and
