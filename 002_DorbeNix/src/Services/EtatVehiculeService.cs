@@ -1,7 +1,6 @@
 using DorbeNix.Common;
 using DorbeNix.Interfaces;
 using DorbeNix.Models;
-using DorbeNix.ViewModels;
 
 
 
