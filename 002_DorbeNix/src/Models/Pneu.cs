@@ -355,7 +355,7 @@ namespace DorbeNix.Models
         public Zone Zone { get; set; } = null;
 
         /// <summary>
-        /// Turns every option off and grey first, so UpdateCheckBox leaves exactly one option
+        /// Turns every option off and grey first, so UpdateCheckBox leaves at most one option
         /// highlighted.
         /// </summary>
         void ResetCheckBox()
