@@ -10,7 +10,7 @@ namespace Plugin.Media
 {
     class Media : IMedia
     {
-        private static readonly string DataFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        private static string DataFolder => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
         private static int _photoNumber;
 
@@ -21,7 +21,8 @@ namespace Plugin.Media
         public bool IsPickPhotoSupported => true;
 
         /// <summary>
-        /// The photo is written under a new name in the album folder the options name.
+        /// The photo is written under a new name in the plug-in's folder the options name, and with SaveToAlbum
+        /// also in the gallery's folder of that name.
         /// </summary>
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default(CancellationToken))
         {
@@ -42,6 +43,12 @@ namespace Plugin.Media
             while (File.Exists(target));
 
             File.Copy(source, target);
+            if (options.SaveToAlbum)
+            {
+                var album = Path.Combine(DataFolder, "DCIM", options.Directory ?? string.Empty);
+                Directory.CreateDirectory(album);
+                File.Copy(source, Path.Combine(album, Path.GetFileName(target)), true);
+            }
             return Task.FromResult(new MediaFile(target));
         }
 
