@@ -2,7 +2,6 @@ using Rg.Plugins.Popup.Extensions;
 using DorbeNix.Common;
 using DorbeNix.CustomViews;
 using DorbeNix.Models;
-using DorbeNix.Models.Vehicul;
 using DorbeNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,4 @@
 using DorbeNix.CustomViews;
-using DorbeNix.Models.Entities;
-using DorbeNix.Resources;
 using DorbeNix.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

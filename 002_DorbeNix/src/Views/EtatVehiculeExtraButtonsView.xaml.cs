@@ -1,4 +1,3 @@
-using DorbeNix.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

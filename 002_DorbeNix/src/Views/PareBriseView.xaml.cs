@@ -1,9 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DorbeNix.ClassBdd.Dossier;
-using DorbeNix.Tools;
-
 namespace DorbeNix.Views
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,4 @@
 using DorbeNix.Common;
-using DorbeNix.Messages;
 using DorbeNix.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using Plugin.InputKit.Shared.Controls;

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace DorbeNix.CustomViews
+{
+    /// <summary>
+    /// Alarm code entry of the other parts page.
+    /// </summary>
+    public class CodeAlarmeEntry : Entry
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace DorbeNix.CustomViews
+{
+    /// <summary>
+    /// Plate entry of the dossier creation page.
+    /// </summary>
+    public class ImmatEntry : Entry
+    {
+    }
+}
