@@ -11,10 +11,10 @@ using DorbeNix.Interfaces;
 using DorbeNix.ViewModels;
 using Google.Android.Material.Snackbar;
 using Android.Graphics;
-using VelriVel.Droid.Services;
 using DorbeNix;
 using GalaSoft.MvvmLight.Messaging;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVel.Droid.AlertManager_Android))]
 namespace VelriVel.Droid
 {
   public partial class AlertManager_Android : Snackbar.Callback, IAlertManager
@@ -38,11 +38,11 @@ namespace VelriVel.Droid
       _snackbarsHolding = new List<Snackbar>();
       _snackbarsMessageHolding = new List<string>();
 
-      // Turning alerts back on through the synchronization service message flushes held messages
+      // Turning alerts back on through the view models' AlertEnabled message flushes held messages
       // with an indefinite duration.
       Messenger.Default.Register<PropertyChangedMessage<bool>>(this, message =>
       {
-        if (message.PropertyName.Equals(nameof(SynchronizationEngineService.AlertEnabled)))
+        if (message.PropertyName.Equals(nameof(AbstractBaseViewModel.AlertEnabled)))
         {
           AlertEnabled = message.NewValue;
           if (AlertEnabled) Show((int) Duration.Indefinite);
@@ -88,7 +88,7 @@ namespace VelriVel.Droid
 
       if (AlertEnabled)
       {
-        var snackbar = BuildSnackBar(textToShow, duration);
+        var snackbar = BuildSnackBar(textToShow, ChooseDuration(duration));
         // While the front snackbar is visible, new ones go to the holding list and join the queue
         // after it is dismissed.
         if (_snackbarsWaiting.Count > 0 && _snackbarsWaiting[0].IsShown)

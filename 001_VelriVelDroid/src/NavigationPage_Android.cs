@@ -3,6 +3,7 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(NavigationPage), typeof(VelriVel.Droid.NavigationPage_Android))]
 namespace VelriVel.Droid
 {
   public class NavigationPage_Android : NavigationPageRenderer

@@ -6,6 +6,7 @@ using Android.Graphics;
 using Android.Media;
 using NLog;
 
+[assembly: Xamarin.Forms.Dependency(typeof(VelriVel.Droid.PhotoResizer_Android))]
 namespace VelriVel.Droid
 {
   /// <summary>
@@ -66,6 +67,7 @@ namespace VelriVel.Droid
       try
       {
         Byte[] tempCompressedData = null;
+        Byte[] compressedDataUnderMax = null;
         float originalSize = imageData.Length;
         int qualityMax = 100;
         int qualityMin = 0;
@@ -110,6 +112,7 @@ namespace VelriVel.Droid
             scaledBitmap.Compress(Bitmap.CompressFormat.Jpeg, quality, ms);
             tempCompressedData = ms.ToArray();
           }
+          if (tempCompressedData.Length <= maxSize) compressedDataUnderMax = tempCompressedData;
 
           // Stops early only on an exact 204800-byte result; otherwise the search ends when
           // qualityMin passes qualityMax.
@@ -127,8 +130,9 @@ namespace VelriVel.Droid
           }
         }
 
-        // Writes the result of the last quality tried, which may sit slightly above or below 200
-        // KB.
+        // Writes the result of the best quality tried within 200 KB, or of the last one tried when
+        // none is.
+        tempCompressedData = compressedDataUnderMax ?? tempCompressedData;
         using (var outputStream = new FileStream(path, FileMode.Create))
         {
           outputStream.Write(tempCompressedData, 0, tempCompressedData.Length);
