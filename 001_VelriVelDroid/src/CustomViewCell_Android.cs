@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ViewCellRenderer = Xamarin.Forms.Platform.Android.ViewCellRenderer;
 
+[assembly: ExportRenderer(typeof(DorbeNix.CustomViews.CustomViewCell), typeof(CustomViewCell_Android))]
 namespace VelriVel.Droid
 {
   /// <summary>
