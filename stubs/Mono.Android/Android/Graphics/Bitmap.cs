@@ -8,9 +8,7 @@ namespace Android.Graphics
   {
     public enum CompressFormat
     {
-      Jpeg,
-      Png,
-      Webp
+      Jpeg
     }
 
     internal SKBitmap Pixels { get; private set; }
@@ -32,9 +30,7 @@ namespace Android.Graphics
 
     public bool Compress(CompressFormat format, int quality, Stream stream)
     {
-      var encodedFormat = format == CompressFormat.Jpeg ? SKEncodedImageFormat.Jpeg
-        : format == CompressFormat.Png ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Webp;
-      return Pixels.Encode(stream, encodedFormat, quality);
+      return Pixels.Encode(stream, SKEncodedImageFormat.Jpeg, quality);
     }
 
     public void Recycle()

@@ -18,7 +18,6 @@ namespace Android.Content.PM
     {
       return new PackageInfo
       {
-        PackageName = packageName,
         VersionName = Manifest.Attribute(AndroidNamespace + "versionName").Value,
         VersionCode = int.Parse(Manifest.Attribute(AndroidNamespace + "versionCode").Value)
       };
@@ -27,8 +26,6 @@ namespace Android.Content.PM
 
   public class PackageInfo
   {
-    public string PackageName { get; set; }
-
     public string VersionName { get; set; }
 
     public int VersionCode { get; set; }
