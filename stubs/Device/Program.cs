@@ -17,7 +17,7 @@ namespace Phone
                 var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
                 try
                 {
-                    if (screen.AlertShown) { if (!screen.Answer(line)) Console.WriteLine("answer the alert: 1 or 2"); }
+                    if (screen.AlertShown && line.Trim() != "back") { if (!screen.Answer(line)) Console.WriteLine("answer the alert: 1 or 2"); }
                     else if (words.Length == 2 && words[0] == "tap") screen.Tap(int.Parse(words[1]));
                     else if (words.Length >= 2 && words[0] == "type") screen.Type(int.Parse(words[1]), words.Length == 3 ? words[2] : "");
                     else if (words.Length == 1 && words[0] == "back") screen.Back();

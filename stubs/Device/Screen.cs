@@ -89,9 +89,10 @@ namespace Phone
             });
         }
 
-        /// <summary>The hardware back button: the top page may handle it, else the popup, modal or navigation page pops.</summary>
+        /// <summary>The hardware back button: it cancels an alert; the top page may handle it, else the popup, modal or navigation page pops.</summary>
         public void Back()
         {
+            if (AlertShown) { Answer("2"); return; }
             Act(() =>
             {
                 var popups = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
