@@ -4,7 +4,6 @@
 // element; Tap, Type and Back act as the user's finger and the hardware back button. Alerts, snackbars, loading
 // dialogs, calls, SMS, opened addresses and the camera or gallery's file question go through the hooks set in Start.
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -65,6 +64,7 @@ namespace Phone
             {
                 for (Element element = Numbered(number); element != null; element = element.Parent)
                 {
+                    if (element is VisualElement visual && !visual.IsEnabled) return;
                     if (element is Button button) { button.SendClicked(); return; }
                     if (element is ImageButton imageButton) { imageButton.SendClicked(); return; }
                     if (element is Cell cell && cell.Parent is ListView listView) { TapRow(listView, cell); return; }
@@ -133,6 +133,13 @@ namespace Phone
         /// <summary>Answers the alert on screen with a line as AlertAnswers takes it.</summary>
         public bool Answer(string line)
         {
+            if (!Reply(line)) return false;
+            Settle();
+            return true;
+        }
+
+        bool Reply(string line)
+        {
             var arguments = alert;
             if (arguments == null) return false;
             var trimmed = (line ?? "").Trim();
@@ -141,7 +148,6 @@ namespace Phone
             if (!accept && !cancel) return false;
             alert = null;
             MainThread(() => arguments.SetResult(accept && arguments.Accept != null));
-            Settle();
             return true;
         }
 
@@ -173,7 +179,7 @@ namespace Phone
 
         void AnswerAlert()
         {
-            if (alert != null && AlertAnswers.TryDequeue(out var answer)) Answer(answer);
+            if (alert != null && AlertAnswers.TryDequeue(out var answer)) Reply(answer);
         }
 
         void Message(string text)
