@@ -321,7 +321,7 @@ namespace Phone
             else if (element is InputView input)
             {
                 var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder;
-                var value = string.IsNullOrEmpty(input.Text) ? "(" + placeholder + ")" : (input as Entry)?.IsPassword == true ? new string('*', input.Text.Length) : OneLine(input.Text);
+                var value = string.IsNullOrEmpty(input.Text) ? (string.IsNullOrEmpty(placeholder) ? "" : "(" + placeholder + ")") : (input as Entry)?.IsPassword == true ? new string('*', input.Text.Length) : OneLine(input.Text);
                 line = (input is Editor ? "editor: " : "entry: ") + value;
             }
             else if (element is Button button) line = "[" + OneLine(button.Text) + "]";
