@@ -8,7 +8,7 @@ namespace Phone
         public static void Main()
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
-            var screen = new Screen { Ask = question => { Console.Write(question + " "); return Console.ReadLine(); } };
+            var screen = new Screen { Ask = question => { Console.WriteLine(question); return Console.ReadLine(); } };
             screen.Start();
             Console.Write(screen.Render());
             string line;
