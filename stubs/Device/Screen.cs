@@ -14,6 +14,7 @@ using System.Text;
 using System.Threading;
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Forms;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -49,6 +50,10 @@ namespace Phone
             MessagingCenter.Unsubscribe<Page, AlertArguments>(typeof(Screen), Page.AlertSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Screen), Page.AlertSignalName, (page, arguments) => alert = arguments);
 
+            // Each start is a new process on Android: the app's containers and popups start empty.
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
+            GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            MainThread(() => { while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(); });
             var activityType = Assembly.Load("VelriVel.Droid").GetTypes()
                 .Single(type => type.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
             MainThread(() => ((Android.App.Activity)Activator.CreateInstance(activityType)).PerformCreate(null));
@@ -95,11 +100,11 @@ namespace Phone
             if (AlertShown) { Answer("2"); return; }
             Act(() =>
             {
-                var popups = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
+                var popups = PopupNavigation.Instance.PopupStack;
                 var modals = Application.Current.MainPage.Navigation.ModalStack;
                 if (popups.Count > 0)
                 {
-                    if (!popups.Last().SendBackButtonPressed()) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
+                    if (!popups.Last().SendBackButtonPressed()) PopupNavigation.Instance.PopAsync();
                 }
                 else if (modals.Count > 0)
                 {
@@ -227,7 +232,7 @@ namespace Phone
 
         Page TopPage()
         {
-            var popups = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack;
+            var popups = PopupNavigation.Instance.PopupStack;
             if (popups.Count > 0) return popups.Last();
             var main = Application.Current?.MainPage;
             if (main == null) return null;
