@@ -8,6 +8,9 @@ namespace Phone
         public static void Main()
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
+            // The app's data folder is the phone's own storage, never the whole of the user's data folder.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_DATA_HOME")))
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "VelriVel.Device"));
             var screen = new Screen { Ask = question => { Console.WriteLine(question); return Console.ReadLine(); } };
             screen.Start();
             Console.Write(screen.Render());

@@ -33,6 +33,30 @@ namespace Phone
         public Action<string> Show = Console.WriteLine;
 
         static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+        /// <summary>HTTP requests under way: while the app waits for the network, the screen is not settled.</summary>
+        static int requests;
+
+        static Screen()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(pair =>
+                    {
+                        if (pair.Key == "System.Net.Http.Request") Interlocked.Increment(ref requests);
+                        else if (pair.Key == "System.Net.Http.Response") Interlocked.Decrement(ref requests);
+                    }), name => name == "System.Net.Http.Request" || name == "System.Net.Http.Response");
+            }));
+        }
+
+        class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next) { this.next = next; }
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
         readonly List<Element> numbered = new List<Element>();
         readonly List<string> shown = new List<string>();
         readonly Dictionary<(CarouselViewControl, object), View> slides = new Dictionary<(CarouselViewControl, object), View>();
@@ -177,7 +201,7 @@ namespace Phone
                 AnswerAlert();
                 var text = Render();
                 if (text != last) { last = text; changed.Restart(); }
-                else if (changed.Elapsed >= Quiet) return;
+                else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0) return;
                 Thread.Sleep(50);
             }
         }
