@@ -13,6 +13,7 @@ namespace DorbeNix.Tests
   /// <summary>
   /// The alert queue on the Android stand-in's snackbars: shown texts and dismissals, in order.
   /// </summary>
+  [Collection("App")]
   public class AlertManager_AndroidTests
   {
     private readonly List<string> _events = new List<string>();

@@ -1,29 +1,33 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using DorbeNix.Dao;
 using DorbeNix.Interfaces;
 using DorbeNix.Models;
-using DorbeNix.Services;
-using SQLite;
+using GalaSoft.MvvmLight.Ioc;
 using Xamarin.Forms;
 using Xunit;
 
 namespace DorbeNix.Tests
 {
+    /// <summary>The DAOs through the services that call them, as the program's start joins them, on a fresh data folder.</summary>
+    [Collection("App")]
     public class PersistenceTests
     {
+        private readonly ICategorieService categorieService;
+
         public PersistenceTests()
         {
-            TestPlatform.Start();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+            new Phone.Screen().Start();
+            categorieService = SimpleIoc.Default.GetInstance<ICategorieService>();
         }
 
         [Fact]
         public void DossierWithPhotosAndVehicleConditionIsSavedReadUpdatedAndDeletedWithItsChildren()
         {
-            var categorieService = new CategorieService(new CategorieDao());
-            IDossierService dossierService = new DossierService(new DossierDao(), new PhotoService(null));
-            var etatVehiculeService = new EtatVehiculeService(new EtatVehiculeDao());
-            categorieService.RefreshCategories();
+            var dossierService = SimpleIoc.Default.GetInstance<IDossierService>();
+            var etatVehiculeService = SimpleIoc.Default.GetInstance<IEtatVehiculeService>();
             var categorie = categorieService.GetAllCategories().Single(c => c.Id == 1);
             var dossier = new Dossier { Code = "M1", Immatriculation = "AB123CD", DossierMobile = true, EtatVehicule = new EtatVehicule() };
             dossier.Photos.Add(new Photo { Nom = "a.jpg", Md5 = "A1", Size = 10, Dossier = dossier, Categorie = categorie, SousCategorie = categorie.SousCategories.Single(s => s.Id == 3) });
@@ -74,9 +78,6 @@ namespace DorbeNix.Tests
         [Fact]
         public void CategoriesRefreshedTwiceStayFour()
         {
-            var categorieService = new CategorieService(new CategorieDao());
-
-            categorieService.RefreshCategories();
             categorieService.RefreshCategories();
 
             var categories = categorieService.GetAllCategories();
