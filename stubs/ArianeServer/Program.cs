@@ -11,16 +11,19 @@ public static class Program
 
     // Builds the server without starting it, so a test can start it in-process (e.g. with "--urls http://127.0.0.1:0"),
     // then read its address from app.Urls and its data folder from app.Services.GetRequiredService<Donnees>().DataFolder.
-    // Settings: DataFolder (default: ArianeServer under the temp folder), UploaderTokenMinutes (60), UploadSessionHours (24).
+    // Settings: DataFolder (default: ArianeServer under the temp folder), UploaderTokenMinutes (60), UploadSessionHours (24),
+    // MinimumVersion (default: the seed's VersionMinimum).
     public static WebApplication Build(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
-        builder.Services.AddSingleton(new Donnees(
+        var donnees = new Donnees(
             Path.Combine(AppContext.BaseDirectory, "seed.json"),
             builder.Configuration["DataFolder"] ?? Path.Combine(Path.GetTempPath(), "ArianeServer"),
             TimeSpan.FromMinutes(builder.Configuration.GetValue("UploaderTokenMinutes", 60)),
-            TimeSpan.FromHours(builder.Configuration.GetValue("UploadSessionHours", 24))));
+            TimeSpan.FromHours(builder.Configuration.GetValue("UploadSessionHours", 24)));
+        donnees.VersionMinimum = builder.Configuration["MinimumVersion"] ?? donnees.VersionMinimum;
+        builder.Services.AddSingleton(donnees);
 
         var app = builder.Build();
         app.MapGet("/rest/mobile/produit/url", ProduitUrls);
