@@ -17,15 +17,15 @@ public static class Program
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Services.ConfigureHttpJsonOptions(options => options.SerializerOptions.PropertyNamingPolicy = null);
-        var donnees = new Donnees(
+        builder.Services.AddSingleton(new Donnees(
             Path.Combine(AppContext.BaseDirectory, "seed.json"),
             builder.Configuration["DataFolder"] ?? Path.Combine(Path.GetTempPath(), "ArianeServer"),
             TimeSpan.FromMinutes(builder.Configuration.GetValue("UploaderTokenMinutes", 60)),
-            TimeSpan.FromHours(builder.Configuration.GetValue("UploadSessionHours", 24)));
-        donnees.VersionMinimum = builder.Configuration["MinimumVersion"] ?? donnees.VersionMinimum;
-        builder.Services.AddSingleton(donnees);
+            TimeSpan.FromHours(builder.Configuration.GetValue("UploadSessionHours", 24))));
 
         var app = builder.Build();
+        var donnees = app.Services.GetRequiredService<Donnees>();
+        donnees.VersionMinimum = app.Configuration["MinimumVersion"] ?? donnees.VersionMinimum;
         app.MapGet("/rest/mobile/produit/url", ProduitUrls);
         app.MapPost("/rest/mobile/authenticate", Authenticate);
         app.MapGet("/rest/mobile/checkConnectionAndVersion", CheckConnectionAndVersion);
