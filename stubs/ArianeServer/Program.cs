@@ -11,7 +11,8 @@ public static class Program
 
     // Builds the server without starting it, so a test can start it in-process (e.g. with "--urls http://127.0.0.1:0"),
     // then read its address from app.Urls and its data folder from app.Services.GetRequiredService<Donnees>().DataFolder.
-    // Settings: DataFolder (default: ArianeServer under the temp folder), UploaderTokenMinutes (60), UploadSessionHours (24).
+    // Settings: DataFolder (default: ArianeServer under the temp folder), UploaderTokenMinutes (60), UploadSessionHours (24),
+    // MinimumVersion (default: the seed's VersionMinimum).
     public static WebApplication Build(string[] args)
     {
         var builder = WebApplication.CreateBuilder(args);
@@ -23,6 +24,8 @@ public static class Program
             TimeSpan.FromHours(builder.Configuration.GetValue("UploadSessionHours", 24))));
 
         var app = builder.Build();
+        var donnees = app.Services.GetRequiredService<Donnees>();
+        donnees.VersionMinimum = app.Configuration["MinimumVersion"] ?? donnees.VersionMinimum;
         app.MapGet("/rest/mobile/produit/url", ProduitUrls);
         app.MapPost("/rest/mobile/authenticate", Authenticate);
         app.MapGet("/rest/mobile/checkConnectionAndVersion", CheckConnectionAndVersion);
