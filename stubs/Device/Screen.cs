@@ -251,8 +251,15 @@ namespace Phone
         {
             var items = listView.TemplatedItems;
             for (int index = 0; index < items.Count; index++)
-                if (items[index] == cell) listView.NotifyRowTapped(index, cell);
+                if (!listView.IsGroupingEnabled && items[index] == cell) listView.NotifyRowTapped(index, cell);
+                else if (listView.IsGroupingEnabled)
+                    for (int inGroup = 0; inGroup < Group(items, index).Count; inGroup++)
+                        if (Group(items, index)[inGroup] == cell) listView.NotifyRowTapped(index, inGroup, cell);
         }
+
+        /// <summary>The rows of a grouped list's group, whose header the list's own item is.</summary>
+        static ITemplatedItemsList<Cell> Group(ITemplatedItemsList<Cell> items, int index) =>
+            (ITemplatedItemsList<Cell>)((System.Collections.IList)items)[index];
 
         Page TopPage()
         {
@@ -304,7 +311,13 @@ namespace Phone
             {
                 if (listView.Header is View header) Walk(header, depth, text);
                 var items = listView.TemplatedItems;
-                for (int index = 0; index < items.Count; index++) Walk(items[index], depth, text);
+                for (int index = 0; index < items.Count; index++)
+                {
+                    // A grouped list shows each group's header, then its rows.
+                    Walk(items[index], depth, text);
+                    if (listView.IsGroupingEnabled)
+                        foreach (var row in Group(items, index)) Walk(row, depth, text);
+                }
                 if (listView.Footer is View footer) Walk(footer, depth, text);
             }
             else if (element is Cell cell && Rendered(cell) is View view) Walk(view, depth, text);
