@@ -31,6 +31,7 @@ namespace DorbeNix.Tests
         {
             for (var tap = 0; tap < 20; tap++)
                 Screen.Tap(Screen.Find("logo_config.png"));
+            Expect("Ariane URL");
             Screen.Type(Screen.Find("Ariane URL") + 1, Address);
             Screen.Type(Screen.Find("Identifiant") + 1, login);
             Screen.Type(Screen.Find("Mot de passe") + 1, password);
