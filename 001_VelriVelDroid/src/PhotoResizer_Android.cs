@@ -30,11 +30,10 @@ namespace VelriVel.Droid
     /// <param name="path"></param>
     /// <param name="thumbnailSize"></param>
     /// <returns></returns>
-    public async void CreateThumbnail(Byte[] imageData, String path, int thumbnailSize)
+    public void CreateThumbnail(Byte[] imageData, String path, int thumbnailSize)
     {
-      // async void: callers cannot await completion or observe exceptions; decoding and
-      // compression run on a thread-pool thread.
-      await Task.Run(() =>
+      // Waited for, so the caller sees the thumbnail written or its exception (a file that is not an image).
+      Task.Run(() =>
       {
         Bitmap bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
 
@@ -49,7 +48,7 @@ namespace VelriVel.Droid
           bitmap.Recycle();
           bOut.Recycle();
         }
-      });
+      }).Wait();
     }
 
       /// <summary>

@@ -645,7 +645,7 @@ namespace DorbeNix.ViewModels
 
                         // Any failure after capture removes the written photo, so no file is left
                         // without a photo record.
-                        await Task.Run(() => _photoService.DeletePhoto(SelectedDossier, SelectedPhoto));
+                        await Task.Run(() => _photoService.DeletePhoto(SelectedDossier, new Photo { Nom = System.IO.Path.GetFileName(media.Path) }));
 
                         await Application.Current.MainPage.DisplayAlert("Traitement impossible", "Format de photo invalide.", "OK");
 
@@ -744,7 +744,7 @@ namespace DorbeNix.ViewModels
 
                         TakingPhoto = false;
 
-                        await Task.Run(() => _photoService.DeletePhoto(SelectedDossier, SelectedPhoto));
+                        await Task.Run(() => _photoService.DeletePhoto(SelectedDossier, new Photo { Nom = System.IO.Path.GetFileName(media.Path) }));
 
                         await Application.Current.MainPage.DisplayAlert("Traitement impossible", "Format de photo invalide.", "OK");
 

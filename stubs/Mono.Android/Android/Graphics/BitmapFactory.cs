@@ -8,7 +8,7 @@ namespace Android.Graphics
     /// <summary>Null when the bytes are not an image, as on Android.</summary>
     public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
     {
-      var pixels = SKBitmap.Decode(new System.ReadOnlySpan<byte>(data, offset, length));
+      var pixels = SKBitmap.Decode(new System.IO.MemoryStream(data, offset, length));
       return pixels == null ? null : new Bitmap(pixels);
     }
   }
