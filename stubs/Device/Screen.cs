@@ -57,6 +57,8 @@ namespace Phone
             public void OnError(Exception error) { }
             public void OnCompleted() { }
         }
+        /// <summary>Loading dialogs shown and not yet hidden: while one is up, the screen is not settled.</summary>
+        int loadings;
         readonly List<Element> numbered = new List<Element>();
         readonly List<string> shown = new List<string>();
         readonly Dictionary<(CarouselViewControl, object), View> slides = new Dictionary<(CarouselViewControl, object), View>();
@@ -201,7 +203,7 @@ namespace Phone
                 AnswerAlert();
                 var text = Render();
                 if (text != last) { last = text; changed.Restart(); }
-                else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0) return;
+                else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0 && Volatile.Read(ref loadings) == 0) return;
                 Thread.Sleep(50);
             }
         }
@@ -213,6 +215,8 @@ namespace Phone
 
         void Message(string text)
         {
+            if (text.StartsWith("loading: ")) Interlocked.Increment(ref loadings);
+            else if (text.StartsWith("loading hidden: ")) Interlocked.Decrement(ref loadings);
             lock (shown) shown.Add(text);
             Show(text);
         }

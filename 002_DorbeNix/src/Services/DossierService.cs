@@ -79,6 +79,7 @@ namespace DorbeNix.Services
         public void ClearPhotos(Dossier dossier)
         {
             dossier.Photos.RemoveAll(p => !string.IsNullOrEmpty(p.Nom));
+            dossier.NbPhotosMobile = dossier.PhotosMobile.Count;
             _dossierDao.UpdateDossier(dossier);
 
             _photoService.DeletePhotos(dossier);
@@ -87,11 +88,13 @@ namespace DorbeNix.Services
 
         public void ClearPhotosBySousCategorie(Dossier dossier, SousCategoriePhoto sousCategoriePhoto)
         {
+            // The files first: the photo service finds them among the dossier's photos.
+            _photoService.DeletePhotosBySousCategorie(dossier, sousCategoriePhoto);
+
             // Unnamed entries of this sub-category are kept, as in ClearPhotos.
             dossier.Photos.RemoveAll(p => (!string.IsNullOrEmpty(p.Nom) && sousCategoriePhoto.Id == p.SousCategorie.Id));
+            dossier.NbPhotosMobile = dossier.PhotosMobile.Count;
             _dossierDao.UpdateDossier(dossier);
-
-            _photoService.DeletePhotosBySousCategorie(dossier, sousCategoriePhoto);
         }
 
         /// <summary>
