@@ -79,6 +79,13 @@ namespace Phone
             // Each start is a new process on Android: the app's containers and popups start empty.
             GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
             GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            // So are the services DependencyService made (an alert manager listens on the old Messenger); the ones
+            // registered as an instance stay.
+            var dependencies = typeof(DependencyService);
+            lock (dependencies.GetField("s_dependencyLock", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                foreach (System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)dependencies.GetField("DependencyImplementations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                    if (entry.Value != null && !entry.Key.Equals(entry.Value.GetType().GetProperty("ImplementorType").GetValue(entry.Value)))
+                        entry.Value.GetType().GetProperty("GlobalInstance").SetValue(entry.Value, null);
             MainThread(() => { while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(); });
             var activityType = Assembly.Load("VelriVel.Droid").GetTypes()
                 .Single(type => type.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
