@@ -64,6 +64,8 @@ namespace Phone
         readonly Dictionary<(CarouselViewControl, object), View> slides = new Dictionary<(CarouselViewControl, object), View>();
         AlertArguments alert;
         Page top;
+        /// <summary>The last page shown that is not a popup.</summary>
+        Page beneath;
         VisualElement focused;
 
         public void Start()
@@ -79,6 +81,13 @@ namespace Phone
             // Each start is a new process on Android: the app's containers and popups start empty.
             GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
             GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            // So are the services DependencyService made (an alert manager listens on the old Messenger); the ones
+            // registered as an instance stay.
+            var dependencies = typeof(DependencyService);
+            lock (dependencies.GetField("s_dependencyLock", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                foreach (System.Collections.DictionaryEntry entry in (System.Collections.IDictionary)dependencies.GetField("DependencyImplementations", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                    if (entry.Value != null && !entry.Key.Equals(entry.Value.GetType().GetProperty("ImplementorType").GetValue(entry.Value)))
+                        entry.Value.GetType().GetProperty("GlobalInstance").SetValue(entry.Value, null);
             MainThread(() => { while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync(); });
             var activityType = Assembly.Load("VelriVel.Droid").GetTypes()
                 .Single(type => type.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
@@ -280,8 +289,9 @@ namespace Phone
             var page = TopPage();
             if (page != top)
             {
-                // A popup covers the page beneath without hiding it, as Rg.Plugins.Popup does on Android.
-                if (!(page is Rg.Plugins.Popup.Pages.PopupPage)) top?.SendDisappearing();
+                // A popup covers the page beneath without hiding it, as Rg.Plugins.Popup does on Android; that page
+                // disappears when another one replaces it, even under a popup.
+                if (!(page is Rg.Plugins.Popup.Pages.PopupPage) && page != beneath) { beneath?.SendDisappearing(); beneath = page; }
                 top = page;
                 if (page != null) { page.IsPlatformEnabled = true; page.SendAppearing(); }
             }
