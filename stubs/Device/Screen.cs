@@ -62,6 +62,8 @@ namespace Phone
         readonly Dictionary<(CarouselViewControl, object), View> slides = new Dictionary<(CarouselViewControl, object), View>();
         AlertArguments alert;
         Page top;
+        /// <summary>The last page shown that is not a popup.</summary>
+        Page beneath;
         VisualElement focused;
 
         public void Start()
@@ -269,8 +271,9 @@ namespace Phone
             var page = TopPage();
             if (page != top)
             {
-                // A popup covers the page beneath without hiding it, as Rg.Plugins.Popup does on Android.
-                if (!(page is Rg.Plugins.Popup.Pages.PopupPage)) top?.SendDisappearing();
+                // A popup covers the page beneath without hiding it, as Rg.Plugins.Popup does on Android; that page
+                // disappears when another one replaces it, even under a popup.
+                if (!(page is Rg.Plugins.Popup.Pages.PopupPage) && page != beneath) { beneath?.SendDisappearing(); beneath = page; }
                 top = page;
                 if (page != null) { page.IsPlatformEnabled = true; page.SendAppearing(); }
             }
