@@ -113,10 +113,12 @@ namespace Phone
             {
                 var input = Numbered(number) as InputView ?? throw new ArgumentException(number + " is not an entry or editor");
                 Focus(input);
-                // Select all, then type one character at a time, so each TextChanged behavior sees every keystroke.
+                // Select all, then type one character at a time, so each TextChanged behavior sees every keystroke;
+                // as Android's length filter, keys past MaxLength do nothing.
                 ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, "");
                 foreach (var character in text)
-                    ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, (input.Text ?? "") + character);
+                    if ((input.Text ?? "").Length < input.MaxLength)
+                        ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, (input.Text ?? "") + character);
             });
         }
 
