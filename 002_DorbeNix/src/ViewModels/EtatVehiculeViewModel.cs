@@ -786,7 +786,7 @@ namespace DorbeNix.ViewModels
         /// <returns>Tâche asynchrone</returns>
         private async Task UpdateUsurePneu(string usurePneu, Zone zone = null)
         {
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 // A null zone means the wear is applied to the current zone. A null usurePneu
                 // value means "not specified".
@@ -809,7 +809,7 @@ namespace DorbeNix.ViewModels
         /// <returns>Tâche asynchrone</returns>
         private async Task UpdateCarburant(string carburant)
         {
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 // A null value records the fuel level as not specified.
                 SelectedDossier.EtatVehicule.InfoVehicule.Carburant.NiveauCarburant = carburant;
