@@ -40,18 +40,11 @@ namespace DorbeNix.Tests
             Client = new { Nom = nom, Prenom = "Emma", TelephoneFixe = (string)null, TelephonePortable = "0611223344" }
         };
 
-        /// <summary>Taps the first element whose line holds the text, once it shows.</summary>
-        private static void Tap(Session session, string text)
-        {
-            session.Expect(text);
-            session.Screen.Tap(session.Screen.Find(text));
-        }
-
         /// <summary>On the home page: the create menu, then the EAD or vehicle-condition creation page.</summary>
         private static void OpenCreatePage(Session session, string kind)
         {
-            Tap(session, "ajout_photo.png");
-            Tap(session, kind);
+            session.Tap("ajout_photo.png");
+            session.Tap(kind);
             session.Expect("== CreateDossierPage");
         }
 
@@ -84,7 +77,7 @@ namespace DorbeNix.Tests
             Assert.DoesNotContain("AA-011-BB", imported);
             Assert.Contains("Seuls les 10 premiers dossiers sont affichés", imported);
             Assert.DoesNotContain("xy12abc", imported);
-            Tap(session, "Dossiers Raltelin Mobile");
+            session.Tap("Dossiers Raltelin Mobile");
             var mobile = session.Screen.Render();
             Assert.Contains("xy12abc", mobile);
             Assert.DoesNotContain("AA-001-BB", mobile);
@@ -99,7 +92,7 @@ namespace DorbeNix.Tests
 
             using var changed = Restart(session, session.Server,
                 Dossiers(Imported("240101", "AB-123-CD", "Durand-Martin"), Imported("240104", "UV-246-WX", "Roux")));
-            Tap(session, "Actualiser");
+            session.Tap("Actualiser");
             session.Expect("UV-246-WX");
             var page = session.Screen.Render();
             Assert.Contains("Durand-Martin", page);
@@ -108,7 +101,7 @@ namespace DorbeNix.Tests
             Assert.True(Directory.Exists(Folder("240104")));
 
             using var tokensForgotten = Restart(session, changed, folder => File.Delete(Path.Combine(folder, "jetons.json")));
-            Tap(session, "Actualiser");
+            session.Tap("Actualiser");
             session.Expect("Vous n'êtes plus connecté");
             session.Screen.Answer("1");
             session.Expect("== AuthenticationPage");
@@ -130,9 +123,9 @@ namespace DorbeNix.Tests
             Assert.Contains("AB-123-CD", page);
             Assert.DoesNotContain("EF-456-GH", page);
             Assert.DoesNotContain("Dossiers importés", page);
-            Tap(session, "AB-123-CD");
+            session.Tap("AB-123-CD");
             session.Expect("== PopupMenuDossier");
-            Tap(session, "[Annuler]");
+            session.Tap("[Annuler]");
             session.Screen.Type(search, "zz");
             Assert.Contains("Aucun résultat", session.Screen.Render());
         }
@@ -143,15 +136,15 @@ namespace DorbeNix.Tests
             using var session = new Session();
             session.SignInToHome();
 
-            Tap(session, "AB-123-CD");
+            session.Tap("AB-123-CD");
             var selnetec = session.Screen.Render();
             Assert.Contains("EAD SELNETEC", selnetec);
             Assert.Contains("Appeler", selnetec);
             Assert.Contains("Message", selnetec);
             Assert.DoesNotContain("Transférer", selnetec);
             Assert.DoesNotContain("Supprimer", selnetec);
-            Tap(session, "[Annuler]");
-            Tap(session, "IJ-789-KL");
+            session.Tap("[Annuler]");
+            session.Tap("IJ-789-KL");
             var landlineOnly = session.Screen.Render();
             Assert.Contains("Appeler", landlineOnly);
             Assert.DoesNotContain("Message", landlineOnly);
@@ -179,7 +172,7 @@ namespace DorbeNix.Tests
             Submit(session, "xy12abc");
             session.Expect("== PopupMenuExistingDossiers");
             Assert.Contains("Martin xy12abc", session.Screen.Render());
-            Tap(session, "Créer un nouveau dossier");
+            session.Tap("Créer un nouveau dossier");
             session.Expect("== EclateVehiculePage");
             Assert.True(Directory.Exists(Folder("M2")));
         }
@@ -205,7 +198,7 @@ namespace DorbeNix.Tests
             {
                 Submit(session, refused);
                 session.Expect("== PopupAlertImmat");
-                Tap(session, "[Retour]");
+                session.Tap("[Retour]");
                 session.Expect("== CreateDossierPage");
             }
             Assert.False(Directory.Exists(Folder("M1")));
@@ -217,14 +210,14 @@ namespace DorbeNix.Tests
             using var session = new Session();
             session.SignInToHome();
 
-            Tap(session, "AB-123-CD");
-            Tap(session, "Appeler");
+            session.Tap("AB-123-CD");
+            session.Tap("Appeler");
             session.Expect("call: 0612345678");
-            Tap(session, "Message");
+            session.Tap("Message");
             session.Expect("SMS to 0612345678");
-            Tap(session, "[Annuler]");
-            Tap(session, "IJ-789-KL");
-            Tap(session, "Appeler");
+            session.Tap("[Annuler]");
+            session.Tap("IJ-789-KL");
+            session.Tap("Appeler");
             session.Expect("call: 0144000003");
         }
 
@@ -243,23 +236,23 @@ namespace DorbeNix.Tests
             OpenCreatePage(session, "EAD");
             Submit(session, "xy12abc");
             session.Expect("== PopupCategorie");
-            Tap(session, "Administratif");
+            session.Tap("Administratif");
             session.Expect("== IdentificationCategoriePage");
             session.Screen.Back();
             session.Screen.Back();
             session.Expect("== HomePage");
-            Tap(session, "Dossiers Raltelin Mobile");
+            session.Tap("Dossiers Raltelin Mobile");
             Assert.Single(Directory.GetFiles(Path.Combine(Folder("M1"), "images")));
 
             session.Screen.AlertAnswers.Enqueue("NON");
-            Tap(session, "xy12abc");
-            Tap(session, "Supprimer");
-            Tap(session, "Dossiers Raltelin Mobile");
+            session.Tap("xy12abc");
+            session.Tap("Supprimer");
+            session.Tap("Dossiers Raltelin Mobile");
             Assert.Contains("xy12abc", session.Screen.Render());
             session.Screen.AlertAnswers.Enqueue("OUI");
-            Tap(session, "xy12abc");
-            Tap(session, "Supprimer");
-            Tap(session, "Dossiers Raltelin Mobile");
+            session.Tap("xy12abc");
+            session.Tap("Supprimer");
+            session.Tap("Dossiers Raltelin Mobile");
             Assert.DoesNotContain("xy12abc", session.Screen.Render());
             Assert.False(Directory.Exists(Path.Combine(Folder("M1"), "images")));
         }

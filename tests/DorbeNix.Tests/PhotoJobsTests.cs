@@ -13,24 +13,6 @@ namespace DorbeNix.Tests
     [Collection("App")]
     public class PhotoJobsTests
     {
-        private readonly string _images = Directory.CreateTempSubdirectory().FullName;
-
-        /// <summary>A JPEG of the given size, written to the test's folder.</summary>
-        private string Jpeg(string name, int width, int height)
-        {
-            var path = Path.Combine(_images, name);
-            using (var bitmap = new SKBitmap(width, height))
-            {
-                using (var canvas = new SKCanvas(bitmap))
-                {
-                    canvas.Clear(SKColors.SteelBlue);
-                    canvas.DrawCircle(width / 2, height / 2, height / 3, new SKPaint { Color = SKColors.White });
-                }
-                File.WriteAllBytes(path, bitmap.Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
-            }
-            return path;
-        }
-
         private static string[] Lines(Session session) =>
             session.Screen.Render().Split('\n').Select(line => line.Trim()).Select(line => line.Substring(line.IndexOf(' ') + 1).Trim()).ToArray();
 
@@ -41,8 +23,6 @@ namespace DorbeNix.Tests
             return lines[Array.IndexOf(lines, label) + 1];
         }
 
-        private static void Tap(Session session, string text) => session.Screen.Tap(session.Screen.Find(text));
-
         private static string Dossier(string code) => Path.Combine(ConstantList.RootFolder, code, "images");
 
         /// <summary>Home, the dossier's menu, then its photo entry (EAD or EAD SELNETEC).</summary>
@@ -50,9 +30,9 @@ namespace DorbeNix.Tests
         {
             session.SignInToHome();
             session.Expect(immatriculation);
-            Tap(session, immatriculation);
+            session.Tap(immatriculation);
             session.Expect(entry);
-            Tap(session, entry);
+            session.Tap(entry);
         }
 
         [Fact]
@@ -60,10 +40,10 @@ namespace DorbeNix.Tests
         {
             using (var session = new Session())
             {
-                session.Screen.Files.Enqueue(Jpeg("camera.jpg", 1600, 1200));
+                session.Screen.Files.Enqueue(Session.Jpeg("camera.jpg", 1600, 1200));
                 OpenPhotos(session, "EF-456-GH", "EAD");
                 session.Expect("== PopupCategorie");
-                Tap(session, "Identification");
+                session.Tap("Identification");
                 session.Expect("== IdentificationCategoriePage");
 
                 var name = Path.GetFileName(Directory.GetFiles(Dossier("240102")).Single());
@@ -76,22 +56,23 @@ namespace DorbeNix.Tests
                 Assert.InRange(photo.Dateprisevue, DateTime.Now.AddMinutes(-1), DateTime.Now);
 
                 // The gallery: a picture, the same picture again, and a file that is not an image.
-                var picked = Jpeg("picked.jpg", 800, 600);
+                var picked = Session.Jpeg("picked.jpg", 800, 600);
                 session.Screen.Files.Enqueue(picked);
                 session.Screen.Files.Enqueue(picked);
-                File.WriteAllText(Path.Combine(_images, "note.jpg"), "not an image");
-                session.Screen.Files.Enqueue(Path.Combine(_images, "note.jpg"));
-                Tap(session, "image dossier.png");
+                var note = Path.Combine(Path.GetDirectoryName(picked), "note.jpg");
+                File.WriteAllText(note, "not an image");
+                session.Screen.Files.Enqueue(note);
+                session.Tap("image dossier.png");
                 session.Expect("== PhotoListPage");
-                Tap(session, "btn_galery.png");
+                session.Tap("btn_galery.png");
                 session.Expect("== PopupCategorie");
                 Assert.Equal("(1)", After(session, "Identification"));
-                Tap(session, "Sinistre");
-                Tap(session, "image dossier.png");
+                session.Tap("Sinistre");
+                session.Tap("image dossier.png");
                 session.Expect("thumbnail/picked.jpg");
-                Tap(session, "btn_galery.png");
+                session.Tap("btn_galery.png");
                 session.Expect("== PhotoListPage");
-                Tap(session, "btn_galery.png");
+                session.Tap("btn_galery.png");
                 session.Expect("Format de photo invalide.");
                 session.Screen.Answer("1");
 
@@ -109,23 +90,23 @@ namespace DorbeNix.Tests
                 session.Expect("AB-123-CD");
                 var home = Lines(session);
                 Assert.Equal("3", home[Array.IndexOf(home, "AB-123-CD") - 2]);
-                Tap(session, "AB-123-CD");
-                Tap(session, "EAD SELNETEC");
+                session.Tap("AB-123-CD");
+                session.Tap("EAD SELNETEC");
                 session.Expect("== CategorieListPage");
                 Assert.Equal("2/8", After(session, "Identification"));
                 Assert.Equal("1/4", After(session, "Sinistre"));
 
                 // A sub-category the back-office already holds a photo of opens its list, with that count.
-                Tap(session, "Identification");
-                Tap(session, "Vue d'ensemble");
+                session.Tap("Identification");
+                session.Tap("Vue d'ensemble");
                 session.Expect("== PhotoListPage");
                 Assert.Equal("1", After(session, "1/1"));
                 Assert.Equal("photo présente dans votre dossier de chiffrage", After(session, "1"));
 
-                session.Screen.Files.Enqueue(Jpeg("avd.jpg", 1200, 900));
-                Tap(session, "btn_categories.png");
-                Tap(session, "Identification");
-                Tap(session, "3/4 AVD");
+                session.Screen.Files.Enqueue(Session.Jpeg("avd.jpg", 1200, 900));
+                session.Tap("btn_categories.png");
+                session.Tap("Identification");
+                session.Tap("3/4 AVD");
                 session.Expect("== IdentificationCategoriePage");
                 Assert.Equal("1/1", After(session, "3/4 AVD"));
             }
@@ -136,32 +117,32 @@ namespace DorbeNix.Tests
         {
             using (var session = new Session())
             {
-                session.Screen.Files.Enqueue(Jpeg("first.jpg", 1000, 750));
+                session.Screen.Files.Enqueue(Session.Jpeg("first.jpg", 1000, 750));
                 OpenPhotos(session, "EF-456-GH", "EAD");
-                Tap(session, "Identification");
-                session.Screen.Files.Enqueue(Jpeg("second.jpg", 1000, 750));
-                Tap(session, "ajout_photo.png");
-                Tap(session, "Identification");
-                Tap(session, "image dossier.png");
+                session.Tap("Identification");
+                session.Screen.Files.Enqueue(Session.Jpeg("second.jpg", 1000, 750));
+                session.Tap("ajout_photo.png");
+                session.Tap("Identification");
+                session.Tap("image dossier.png");
                 session.Expect("== PhotoListPage");
                 var first = Path.GetFileName(Directory.GetFiles(Dossier("240102")).OrderBy(file => file).First());
 
-                Tap(session, "thumbnail/" + first);
+                session.Tap("thumbnail/" + first);
                 session.Expect("== PhotoDetailPage");
-                Tap(session, "annuler.png");
-                Tap(session, "Administratif");
+                session.Tap("annuler.png");
+                session.Tap("Administratif");
                 session.Expect("== PhotoDetailPage");
                 Assert.Contains("Administratif", Lines(session));
 
                 session.Screen.AlertAnswers.Enqueue("2");
-                Tap(session, "supprimer.png");
+                session.Tap("supprimer.png");
                 session.Expect("== PhotoListPage");
                 Assert.False(File.Exists(Path.Combine(Dossier("240102"), first)));
                 Assert.False(File.Exists(Path.Combine(Dossier("240102"), "thumbnail", first)));
                 Assert.Single(Directory.GetFiles(Dossier("240102")));
 
                 session.Screen.AlertAnswers.Enqueue("2");
-                Tap(session, "smenu_supprimer.png");
+                session.Tap("smenu_supprimer.png");
                 session.Expect("== HomePage");
                 Assert.False(Directory.Exists(Dossier("240102")));
                 var home = Lines(session);
@@ -174,42 +155,42 @@ namespace DorbeNix.Tests
         {
             using (var session = new Session())
             {
-                session.Screen.Files.Enqueue(Jpeg("one.jpg", 1200, 900));
-                session.Screen.Files.Enqueue(Jpeg("two.jpg", 1200, 900));
+                session.Screen.Files.Enqueue(Session.Jpeg("one.jpg", 1200, 900));
+                session.Screen.Files.Enqueue(Session.Jpeg("two.jpg", 1200, 900));
                 OpenPhotos(session, "AB-123-CD", "EAD SELNETEC");
                 session.Expect("== CategorieListPage");
-                Tap(session, "Identification");
-                Tap(session, "3/4 AVD");
+                session.Tap("Identification");
+                session.Tap("3/4 AVD");
                 session.Expect("== IdentificationCategoriePage");
-                Tap(session, "ajout_photo.png");
+                session.Tap("ajout_photo.png");
                 session.Expect("2/1");
-                Tap(session, "image dossier.png");
-                Tap(session, "btn_categories.png");
+                session.Tap("image dossier.png");
+                session.Tap("btn_categories.png");
                 Assert.Equal("4/8", After(session, "Identification"));
                 Assert.Equal("1/4", After(session, "Sinistre"));
 
                 // Move one photo of 3/4 AVD to Sinistre / Elément endommagé.
-                Tap(session, "Identification");
-                Tap(session, "3/4 AVD");
+                session.Tap("Identification");
+                session.Tap("3/4 AVD");
                 session.Expect("== PhotoListPage");
-                Tap(session, "thumbnail/");
+                session.Tap("thumbnail/");
                 session.Expect("== PhotoDetailPage");
-                Tap(session, "3/4 AVD");
+                session.Tap("3/4 AVD");
                 session.Expect("Modifier la catégorie");
-                Tap(session, "Sinistre");
-                Tap(session, "Elément endommagé");
+                session.Tap("Sinistre");
+                session.Tap("Elément endommagé");
                 session.Expect("== PhotoDetailPage");
-                Tap(session, "image dossier.png");
-                Tap(session, "btn_categories.png");
+                session.Tap("image dossier.png");
+                session.Tap("btn_categories.png");
                 Assert.Equal("3/8", After(session, "Identification"));
                 Assert.Equal("2/4", After(session, "Sinistre"));
 
                 // Delete the photos of that sub-category.
-                Tap(session, "Sinistre");
-                Tap(session, "Elément endommagé");
+                session.Tap("Sinistre");
+                session.Tap("Elément endommagé");
                 session.Expect("== PhotoListPage");
                 session.Screen.AlertAnswers.Enqueue("2");
-                Tap(session, "smenu_supprimer.png");
+                session.Tap("smenu_supprimer.png");
                 session.Expect("== CategorieListPage");
                 Assert.Equal("3/8", After(session, "Identification"));
                 Assert.Equal("1/4", After(session, "Sinistre"));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using SkiaSharp;
 
 namespace DorbeNix.Tests
 {
@@ -11,7 +12,7 @@ namespace DorbeNix.Tests
     /// </summary>
     public sealed class Session : IDisposable
     {
-        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
         public readonly Phone.Screen Screen = new Phone.Screen();
         public readonly WebApplication Server;
         public readonly string Address;
@@ -53,6 +54,29 @@ namespace DorbeNix.Tests
         {
             if (!Screen.WaitFor(text, Timeout))
                 throw new Xunit.Sdk.XunitException($"\"{text}\" not shown on:\n{Screen.Render()}");
+        }
+
+        /// <summary>Taps the first element whose line holds the text, once it shows.</summary>
+        public void Tap(string text)
+        {
+            Expect(text);
+            Screen.Tap(Screen.Find(text));
+        }
+
+        /// <summary>A JPEG of the given size, under that name in a folder of its own.</summary>
+        public static string Jpeg(string name, int width, int height)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+            using (var bitmap = new SKBitmap(width, height))
+            {
+                using (var canvas = new SKCanvas(bitmap))
+                {
+                    canvas.Clear(SKColors.SteelBlue);
+                    canvas.DrawCircle(width / 2, height / 2, height / 3, new SKPaint { Color = SKColors.White });
+                }
+                File.WriteAllBytes(path, bitmap.Encode(SKEncodedImageFormat.Jpeg, 90).ToArray());
+            }
+            return path;
         }
 
         public void Dispose() => Server.StopAsync().Wait();

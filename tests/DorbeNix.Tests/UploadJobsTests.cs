@@ -159,10 +159,9 @@ namespace DorbeNix.Tests
         /// <summary>Dossier menu, EAD, the camera given a new JPEG, category Identification, then the photo list; returns the photo's path.</summary>
         private static string TakePhoto(Session session, string plate)
         {
-            session.Expect(plate);
-            session.Screen.Tap(session.Screen.Find(plate));
+            session.Tap(plate);
             session.Expect("EAD");
-            session.Screen.Files.Enqueue(Jpeg());
+            session.Screen.Files.Enqueue(Session.Jpeg("photo.jpg", 1200, 900));
             session.Screen.Tap(session.Screen.Find("EAD"));
             return ChooseIdentificationAndOpenThePhotos(session);
         }
@@ -170,11 +169,10 @@ namespace DorbeNix.Tests
         private static string CreateMobileDossier(Session session, string plate)
         {
             session.Screen.Tap(session.Screen.Find("ajout_photo.png"));
-            session.Expect("EAD");
-            session.Screen.Tap(session.Screen.Find("EAD"));
+            session.Tap("EAD");
             session.Expect("Prendre les photos");
             session.Screen.Type(session.Screen.Find("Immatriculation") + 1, plate);
-            session.Screen.Files.Enqueue(Jpeg());
+            session.Screen.Files.Enqueue(Session.Jpeg("photo.jpg", 1200, 900));
             session.Screen.Tap(session.Screen.Find("Prendre les photos"));
             return ChooseIdentificationAndOpenThePhotos(session);
         }
@@ -183,8 +181,7 @@ namespace DorbeNix.Tests
         {
             session.Expect("Sélectionner la catégorie");
             session.Screen.Tap(session.Screen.Find("Identification"));
-            session.Expect("dossier.png");
-            session.Screen.Tap(session.Screen.Find("dossier.png"));
+            session.Tap("dossier.png");
             session.Expect("/thumbnail/");
             string thumbnail = session.Screen.Render().Split('\n').Last(line => line.Contains("/thumbnail/")).Split("image ")[1];
             return thumbnail.Replace("/thumbnail/", "/");
@@ -192,25 +189,8 @@ namespace DorbeNix.Tests
 
         private static void Transfer(Session session, string plate)
         {
-            session.Expect(plate);
-            session.Screen.Tap(session.Screen.Find(plate));
-            session.Expect("Transférer");
-            session.Screen.Tap(session.Screen.Find("Transférer"));
-        }
-
-        private static string Jpeg()
-        {
-            string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "photo.jpg");
-            using var bitmap = new SKBitmap(1200, 900);
-            using (var canvas = new SKCanvas(bitmap))
-            using (var paint = new SKPaint { Color = SKColors.Orange })
-            {
-                canvas.Clear(SKColors.SteelBlue);
-                canvas.DrawCircle(Random.Shared.Next(1200), Random.Shared.Next(900), 300, paint);
-            }
-            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
-            File.WriteAllBytes(path, data.ToArray());
-            return path;
+            session.Tap(plate);
+            session.Tap("Transférer");
         }
 
         private static IEnumerable<Guid> Sessions(Session session) =>
