@@ -59,6 +59,8 @@ namespace Phone
         }
         /// <summary>Loading dialogs shown and not yet hidden: while one is up, the screen is not settled.</summary>
         int loadings;
+        /// <summary>File questions the user has answered (the main thread waits on each, and so does Render).</summary>
+        int answered;
         readonly List<Element> numbered = new List<Element>();
         readonly List<string> shown = new List<string>();
         readonly Dictionary<(CarouselViewControl, object), View> slides = new Dictionary<(CarouselViewControl, object), View>();
@@ -209,10 +211,13 @@ namespace Phone
             var clock = Stopwatch.StartNew();
             var changed = Stopwatch.StartNew();
             string last = null;
+            int questions = Volatile.Read(ref answered);
             while (clock.Elapsed < TimeSpan.FromSeconds(30))
             {
                 AnswerAlert();
                 var text = Render();
+                // The time the user took to answer a file question is not the app's: settling starts over after it.
+                if (questions != Volatile.Read(ref answered)) { questions = Volatile.Read(ref answered); clock.Restart(); changed.Restart(); }
                 if (text != last) { last = text; changed.Restart(); }
                 else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0 && Volatile.Read(ref loadings) == 0) return;
                 Thread.Sleep(50);
@@ -236,6 +241,7 @@ namespace Phone
         {
             if (Files.TryDequeue(out var path)) return path;
             var answer = Ask?.Invoke(prompt + " (image file path, empty to cancel)");
+            Interlocked.Increment(ref answered);
             return string.IsNullOrWhiteSpace(answer) ? null : answer.Trim();
         }
 
