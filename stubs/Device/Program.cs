@@ -23,8 +23,9 @@ namespace Phone
                     if (screen.AlertShown && line.Trim() != "back") { if (!screen.Answer(line)) Console.WriteLine("answer the alert: 1 or 2"); }
                     else if (words.Length == 2 && words[0] == "tap") screen.Tap(int.Parse(words[1]));
                     else if (words.Length >= 2 && words[0] == "type") screen.Type(int.Parse(words[1]), words.Length == 3 ? words[2] : "");
+                    else if (words.Length == 3 && words[0] == "swipe") screen.Swipe(int.Parse(words[1]), words[2]);
                     else if (words.Length == 1 && words[0] == "back") screen.Back();
-                    else { Console.WriteLine("commands: tap N, type N text, back, quit"); continue; }
+                    else { Console.WriteLine("commands: tap N, type N text, swipe N left|right, back, quit"); continue; }
                 }
                 catch (Exception exception) when (exception is ArgumentException || exception is FormatException || exception is InvalidCastException)
                 {

@@ -1,8 +1,9 @@
 // Stands in for the phone itself (no Android runtime here): starts the activity marked MainLauncher in VelriVel.Droid
 // as Android would, and is its display and touch screen as text. Render prints the top page (popup, else modal, else
-// navigation) with a number on each visible label, entry, editor, button, image, check box, list item and tappable
-// element; Tap, Type and Back act as the user's finger and the hardware back button. Alerts, snackbars, loading
-// dialogs, calls, SMS, opened addresses and the camera or gallery's file question go through the hooks set in Start.
+// navigation) with a number on each visible label, entry, editor, button, image, check box, list item, carousel and
+// tappable element; Tap, Type, Swipe and Back act as the user's finger and the hardware back button. Alerts, snackbars,
+// loading dialogs, calls, SMS, opened addresses and the camera or gallery's file question go through the hooks set in
+// Start.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -130,6 +131,23 @@ namespace Phone
                 foreach (var character in text)
                     if ((input.Text ?? "").Length < input.MaxLength)
                         ((IElementController)input).SetValueFromRenderer(InputView.TextProperty, (input.Text ?? "") + character);
+            });
+        }
+
+        /// <summary>A finger swiping a carousel (or its slide) "left" to the next slide or "right" to the previous one; never past the first or the last.</summary>
+        public void Swipe(int number, string direction)
+        {
+            int step = direction == "left" ? 1 : direction == "right" ? -1 : throw new ArgumentException("swipe left or right");
+            Act(() =>
+            {
+                for (Element element = Numbered(number); element != null; element = element.Parent)
+                    if (element is CarouselViewControl carousel)
+                    {
+                        var last = Slides(carousel) - 1;
+                        ((IElementController)carousel).SetValueFromRenderer(CarouselViewControl.PositionProperty, Math.Max(0, Math.Min(last, carousel.Position + step)));
+                        return;
+                    }
+                throw new ArgumentException(number + " is not on a carousel");
             });
         }
 
@@ -371,6 +389,8 @@ namespace Phone
             return view;
         }
 
+        static int Slides(CarouselViewControl carousel) => carousel.ItemsSource?.Cast<object>().Count() ?? 0;
+
         static bool IsCheckBox(Element element) => element is CheckBox || element is Plugin.InputKit.Shared.Controls.CheckBox;
 
         string Describe(Element element)
@@ -392,6 +412,7 @@ namespace Phone
             else if (element is Image image) line = "image " + ImageName(image.Source);
             else if (element is CachedImage cachedImage) line = "image " + ImageName(cachedImage.Source);
             else if (element is ImageButton imageButton) line = "[image " + ImageName(imageButton.Source) + "]";
+            else if (element is CarouselViewControl carousel) line = "carousel " + (carousel.Position + 1) + "/" + Slides(carousel);
             else if (element is ActivityIndicator indicator && indicator.IsRunning) line = "(busy)";
             else if (element is TextCell textCell) line = OneLine(textCell.Text) + (string.IsNullOrEmpty(textCell.Detail) ? "" : " / " + OneLine(textCell.Detail));
             else if (element is Cell) line = "item:";

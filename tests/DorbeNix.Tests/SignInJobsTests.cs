@@ -137,13 +137,21 @@ namespace DorbeNix.Tests
         }
 
         [Fact]
-        public void HelpSlidesFromTheMenuReturnHomeOnPasser()
+        public void HelpSlidesFromTheMenuSwipeOneAtATimeAndReturnHomeOnPasser()
         {
             using var session = new Session();
             session.SignInToHome();
             session.Screen.Tap(session.Screen.Find("menu_navigation.png"));
             session.Screen.Tap(session.Screen.Find("Aide"));
             session.Expect("aide_page_01.png");
+
+            foreach (var slide in new[] { "02", "03", "04", "05", "05" })
+            {
+                session.Screen.Swipe(session.Screen.Find("carousel"), "left");
+                Assert.Contains("image aide_page_" + slide + ".png", session.Screen.Render());
+            }
+            session.Screen.Swipe(session.Screen.Find("aide_page_05.png"), "right");
+            Assert.Contains("image aide_page_04.png", session.Screen.Render());
 
             session.Screen.Tap(session.Screen.Find("Passer"));
 
