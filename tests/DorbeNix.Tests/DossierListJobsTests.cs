@@ -105,6 +105,12 @@ namespace DorbeNix.Tests
             session.Expect("Vous n'êtes plus connecté");
             session.Screen.Answer("1");
             session.Expect("== AuthenticationPage");
+
+            // Another garage signing in then reads the terms first.
+            session.Screen.Type(session.Screen.Find("Identifiant") + 1, "garage.martin");
+            session.Screen.Type(session.Screen.Find("Mot de passe") + 1, "Martin2026");
+            session.Screen.Tap(session.Screen.Find("[Valider]"));
+            session.Expect("J'ACCEPTE");
         }
 
         [Fact]

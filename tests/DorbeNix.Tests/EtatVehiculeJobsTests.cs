@@ -75,6 +75,11 @@ namespace DorbeNix.Tests
             screen.Type(screen.Find("Ajouter un commentaire") + 1, new string('a', 805));
             Assert.Contains("800/800", screen.Render());
             Assert.Equal(3, Modified(screen));
+
+            // Back on the parts page, its own button is enabled again.
+            screen.Back();
+            session.Expect("== AutresPiecesPage");
+            Assert.DoesNotContain("(disabled)", screen.Render());
         }
 
         [Fact]
@@ -154,6 +159,15 @@ namespace DorbeNix.Tests
             Assert.Equal("123 456", Keys(new KilometrageEntryBehavior(), "12a3-456 7"));
             Assert.Equal("12", Keys(new KilometrageEntryBehavior(), "12 "));
             Assert.Equal("A1-b2 C3d4", Keys(new CodeAlarmeEntryBehavior(), "A1-b2 C3d4e5"));
+
+            // Pasted, or typed in the middle: seven digits and a letter are refused as typed ones are.
+            var entry = new Entry();
+            entry.Behaviors.Add(new KilometrageEntryBehavior());
+            entry.Text = "1234567";
+            Assert.Null(entry.Text);
+            entry.Text = "12 345";
+            entry.Text = "12a 345";
+            Assert.Equal("12 345", entry.Text);
         }
 
         /// <summary>The text of an entry with the behavior after the keys are typed one at a time.</summary>

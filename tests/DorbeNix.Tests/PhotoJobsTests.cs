@@ -151,6 +151,19 @@ namespace DorbeNix.Tests
         }
 
         [Fact]
+        public void AZoomedPhotoDraggedRightOrDownStaysOverItsArea()
+        {
+            var photo = new Xamarin.Forms.BoxView();
+            var container = new CustomViews.PinchAndPanContainer { Content = photo };
+            photo.Layout(new Xamarin.Forms.Rectangle(0, 0, 300, 200));
+            photo.Scale = 2;
+
+            container.OnPanUpdated(container, new Xamarin.Forms.PanUpdatedEventArgs(Xamarin.Forms.GestureStatus.Running, 1, 50, 50));
+
+            Assert.Equal((0.0, 0.0), (photo.TranslationX, photo.TranslationY));
+        }
+
+        [Fact]
         public void SelnetecCategoryCountsFollowAnAddAMoveAndADelete()
         {
             using (var session = new Session())

@@ -49,6 +49,7 @@ namespace DorbeNix.Tests
 
             session.Expect("== HomePage");
             Assert.Equal(("garage.dupont", "Dupont2026", "G1001"), (Settings.Login, Settings.Password, Settings.CodeGarage));
+            Assert.DoesNotContain("Dupont2026", System.IO.File.ReadAllText(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "Settings.json")));
         }
 
         [Fact]

@@ -36,10 +36,10 @@ namespace DorbeNix.Behaviors
             }
             else
             {
-                // Only the last character is tested, so a pasted string with a bad character
-                // before its end passes.
+                // The last character and then the whole text are tested, so a bad character
+                // typed in the middle or pasted is reverted too.
                 char lastChar = text[text.Length - 1];
-                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase))
+                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase) || !Regex.IsMatch(text, "^[a-z0-9\\s]*$", RegexOptions.IgnoreCase))
                 {
                     element.Text = args.OldTextValue;
                 }

@@ -30,16 +30,18 @@ namespace DorbeNix.Behaviors
 
             var text = element.Text;
 
-            // The limit includes the inserted space, so at most 6 digits fit ("999 999").
-            if (text.Length > 7)
+            // At most 6 digits fit ("999 999"); the inserted space is not counted, so 7 digits
+            // pasted at once are reverted instead of being formatted to 8 characters again and again.
+            if (text.Replace(" ", "").Length > 6)
             {
                 element.Text = args.OldTextValue;
             }
             else
             {
                 char lastChar = text[text.Length - 1];
-                // A trailing space typed by the user fails this test and is reverted.
-                if (!Regex.IsMatch(lastChar.ToString(), "[0-9]", RegexOptions.IgnoreCase) )
+                // A trailing space typed by the user fails this test and is reverted, and so does
+                // a non-digit typed or pasted anywhere in the text.
+                if (!Regex.IsMatch(lastChar.ToString(), "[0-9]", RegexOptions.IgnoreCase) || !Regex.IsMatch(text, "^[0-9 ]*$"))
                 {
                     element.Text = args.OldTextValue;
                 }

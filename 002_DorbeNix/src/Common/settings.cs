@@ -3,6 +3,7 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using System.Collections.Generic;
 using DorbeNix.Models;
+using Xamarin.Essentials;
 
 namespace DorbeNix.Common
 {
@@ -142,16 +143,29 @@ namespace DorbeNix.Common
 
         }
 
+        /// <summary>
+        /// The two passwords are kept in the platform's secure storage, encrypted, not in the
+        /// key/value store.
+        /// </summary>
         public static string Password
         {
-            get => Appsettings.GetValueOrDefault(nameof(PasswordKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(PasswordKey), value);
+            get => SecureStorage.GetAsync(nameof(PasswordKey)).Result ?? string.Empty;
+            set => SetSecureValue(nameof(PasswordKey), value);
         }
 
         public static string PasswordFtp
         {
-            get => Appsettings.GetValueOrDefault(nameof(FtpPasswordKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(FtpPasswordKey), value);
+            get => SecureStorage.GetAsync(nameof(FtpPasswordKey)).Result ?? string.Empty;
+            set => SetSecureValue(nameof(FtpPasswordKey), value);
+        }
+
+        /// <summary>
+        /// Secure storage takes no null, so a null value removes the entry, as the key/value store does.
+        /// </summary>
+        private static void SetSecureValue(string key, string value)
+        {
+            if (value == null) SecureStorage.Remove(key);
+            else SecureStorage.SetAsync(key, value).Wait();
         }
 
         public static bool IsConnected

@@ -1,6 +1,5 @@
 using System;
 using DorbeNix.Extensions;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace DorbeNix.CustomViews
@@ -118,10 +117,10 @@ namespace DorbeNix.CustomViews
                     double xOffsetMove = e.TotalX * this.Scale + xOffset;
                     double yOffsetMove = e.TotalY * this.Scale + yOffset;
 
-                    var minXOffset = Math.Min(0, -Content.Width * Content.Scale / 2);
-                    // Example: Content.Width 300 at Scale 2 gives a minimum of -300; with a
-                    // display width of 1080 the maximum is 1080 - 300 = 780.
-                    var maxXOffset = Math.Max(0, DeviceDisplay.MainDisplayInfo.Width - Content.Width * Content.Scale / 2);
+                    var minXOffset = Math.Min(0, -Content.Width * (Content.Scale - 1));
+                    // The same range as the pinch's clamp: Content.Width 300 at Scale 2 gives
+                    // [-300, 0], so the scaled content still covers its original area.
+                    var maxXOffset = 0;
 
                     if (xOffsetMove < minXOffset)
                         xOffsetMove = minXOffset;
@@ -129,8 +128,8 @@ namespace DorbeNix.CustomViews
                     if (xOffsetMove > maxXOffset)
                         xOffsetMove = maxXOffset;
 
-                    var minYOffset = Math.Min(0, -Content.Height * Content.Scale / 2);
-                    var maxYOffset = Math.Max(0, DeviceDisplay.MainDisplayInfo.Height - Content.Height * Content.Scale / 2);
+                    var minYOffset = Math.Min(0, -Content.Height * (Content.Scale - 1));
+                    var maxYOffset = 0;
 
                     if (yOffsetMove < minYOffset)
                         yOffsetMove = minYOffset;

@@ -62,8 +62,8 @@ namespace DorbeNix.RestClient
                 return results;
             }
 
-            // A non-success status yields an empty list; transport errors and timeouts still
-            // throw.
+            // A non-success status throws, as transport errors and timeouts do, so the caller
+            // keeps its local dossiers instead of taking an empty list for the server's.
             var response = await _flurlClient.BaseUrl
                 .WithHeaders(new { jsessionid = Settings.ArianeToken, Accept = "application/json" })
                 .WithTimeout(60)

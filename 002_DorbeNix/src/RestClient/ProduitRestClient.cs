@@ -34,6 +34,7 @@ namespace DorbeNix.RestClient
 
             var response = await _flurlClient.BaseUrl
                     .WithTimeout(10)
+                    .AllowAnyHttpStatus()
                     .GetAsync(cancellationToken: new CancellationToken(),
                     completionOption: HttpCompletionOption.ResponseContentRead);
 

@@ -33,9 +33,9 @@ namespace DorbeNix.Services
 
                 var userStatus = await _authenticationRestClient.Authenticate(user, cancellationToken);
                 Settings.Clear();
+                Settings.IsAlreadyConnectedAndCGUAccepted = (Settings.IsCGUAccepted && user.Login.Equals(Settings.Login));
                 Settings.Login = user.Login;
                 Settings.Password = user.Password;
-                Settings.IsAlreadyConnectedAndCGUAccepted = (Settings.IsCGUAccepted && user.Login.Equals(Settings.Login));
 
                 Settings.CodeGarage = userStatus.CodeGarage;
                 Settings.CodeStatus = userStatus.CodeStatut;

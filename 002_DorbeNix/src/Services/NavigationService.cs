@@ -400,7 +400,7 @@ namespace DorbeNix.Services
                 .SelectMany(asm => asm.GetTypes(), (asm, objectType) => new { asm, objectType })
                 .Where(c => c.objectType.IsClass == true && c.objectType.Name == pageName.ToString())
                 .Select(c => c.objectType)
-                .Single();
+                .SingleOrDefault();
 
             if (type == null)
             {
@@ -410,7 +410,7 @@ namespace DorbeNix.Services
             }
 
             var constructor = type.GetTypeInfo().DeclaredConstructors
-                .FirstOrDefault(c => !c.GetParameters().Any());
+                .FirstOrDefault(c => !c.IsStatic && !c.GetParameters().Any());
 
             if (constructor == null)
             {
@@ -427,7 +427,7 @@ namespace DorbeNix.Services
                 .SelectMany(asm => asm.GetTypes(), (asm, objectType) => new { asm, objectType })
                 .Where(c => c.objectType.IsClass == true && c.objectType.Name == pageName.ToString())
                 .Select(c => c.objectType)
-                .Single();
+                .SingleOrDefault();
 
             if (type == null)
             {
@@ -437,7 +437,7 @@ namespace DorbeNix.Services
             }
 
             var constructor = type.GetTypeInfo().DeclaredConstructors
-                .FirstOrDefault(c => !c.GetParameters().Any());
+                .FirstOrDefault(c => !c.IsStatic && !c.GetParameters().Any());
 
             if (constructor == null)
             {

@@ -96,7 +96,8 @@ namespace DorbeNix.Services
             {
                 // A fresh rotated stream is read into memory for each write, because the resizer
                 // takes a byte array.
-                media.GetStreamWithImageRotatedForExternalStorage().CopyTo(memory);
+                using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
+                    rotated.CopyTo(memory);
                 DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fullpath);
             }
 
@@ -112,7 +113,8 @@ namespace DorbeNix.Services
                 Directory.CreateDirectory(path_thumbnails);
                 using (var memory = new System.IO.MemoryStream())
                 {
-                    media.GetStreamWithImageRotatedForExternalStorage().CopyTo(memory);
+                    using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
+                    rotated.CopyTo(memory);
                     DependencyService.Get<IPhotoResizer>().CreateThumbnail(memory.ToArray(), fileThumbnailsPath, 500);
                    
                 }
@@ -123,7 +125,8 @@ namespace DorbeNix.Services
                 using (var memory = new System.IO.MemoryStream())
                 {
 
-                    media.GetStreamWithImageRotatedForExternalStorage().CopyTo(memory);
+                    using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
+                    rotated.CopyTo(memory);
                     DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fileThumbnailsPath);
                 }
             }

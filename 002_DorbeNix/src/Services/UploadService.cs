@@ -295,9 +295,9 @@ namespace DorbeNix.Services
                 // first and leaves these flags set for the next attempt.
                 dossier.EtatVehicule.Modified = false;
                 dossier.EtatVehicule.ToBeSent = false;
-
-                _dossierService.UpdateDossier(dossier);
             }
+
+            _dossierService.UpdateDossier(dossier);
         }
 
         /**

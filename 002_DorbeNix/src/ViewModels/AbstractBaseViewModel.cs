@@ -818,9 +818,9 @@ namespace DorbeNix.ViewModels
             {
                 _logger.Debug(flurlException);
 
-                // Only an HTTP 500 becomes a CheckConnectionException; any other HTTP failure
-                // reaches the caller unchanged.
-                if (flurlException.Call.Response.StatusCode.Equals(System.Net.HttpStatusCode.InternalServerError))
+                // Only an HTTP 500 becomes a CheckConnectionException; any other HTTP failure, or
+                // a call that got no response at all, reaches the caller unchanged.
+                if (flurlException.Call.Response?.StatusCode == System.Net.HttpStatusCode.InternalServerError)
                 {
                     throw new CheckConnectionException("Vous n'êtes plus connecté.\nVeuillez configurer votre application.");
                 }
@@ -949,9 +949,11 @@ namespace DorbeNix.ViewModels
             }
             else if (!IsSaving)
             {
-                // Reached when the condition is unchanged or null; with a null EtatVehicule this
-                // line throws.
-                SelectedDossier.EtatVehicule.Modified = false;
+                // Reached when the condition is unchanged or null; a null one has no flag to clear.
+                if (SelectedDossier.EtatVehicule != null)
+                {
+                    SelectedDossier.EtatVehicule.Modified = false;
+                }
 
                 await LoopBackHome();
             }

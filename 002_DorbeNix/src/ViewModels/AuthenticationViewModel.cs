@@ -179,7 +179,7 @@ namespace DorbeNix.ViewModels
 
         private async Task HiddentTap()
         {
-            await Task.Run(() => NbHiddenTap++);
+            await Device.InvokeOnMainThreadAsync(() => NbHiddenTap++);
         }
 
         private async Task Connect()

@@ -158,9 +158,9 @@ namespace DorbeNix.ViewModels
             // 1 taken at 10:00 and 09:00 come out 09:00 then 10:00, both ahead of any category 2
             // photo.
             PhotoList = new ItemsChangeObservableCollection<Photo>(SelectedDossier.PhotosMobile.OrderBy(p => p.Dateprisevue).OrderBy(p => p.Categorie.Order));
-            // The by-category list is rebuilt only when a category is selected, and it is filtered
-            // on the selected sub-category's Id.
-            if (SelectedCategorie != null) PhotoListByCategorie = new ItemsChangeObservableCollection<Photo>(SelectedDossier.PhotosMobile.FindAll(p => p.SousCategorie.Id == SelectedSousCategorie.Id).OrderBy(p => p.Dateprisevue).OrderBy(p => p.Categorie.Order));
+            // The by-category list is rebuilt only when a sub-category is selected, and it is
+            // filtered on that sub-category's Id.
+            if (SelectedSousCategorie != null) PhotoListByCategorie = new ItemsChangeObservableCollection<Photo>(SelectedDossier.PhotosMobile.FindAll(p => p.SousCategorie.Id == SelectedSousCategorie.Id).OrderBy(p => p.Dateprisevue).OrderBy(p => p.Categorie.Order));
         }
 
         private void RefreshUploadButton()
@@ -253,7 +253,7 @@ namespace DorbeNix.ViewModels
 
         private async Task ToggleCategorie(CategoriePhoto categorie)
         {
-            await Task.Run(() =>
+            await Device.InvokeOnMainThreadAsync(() =>
             {
                 this.SelectedCategorie = categorie;
                 // The previous state is read before every category is collapsed, because the

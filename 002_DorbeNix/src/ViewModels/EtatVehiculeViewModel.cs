@@ -26,6 +26,11 @@ namespace DorbeNix.ViewModels
         private bool _isAutresPieces;
         private bool _isCommentaires;
 
+        // Extra page commands, made once so that the bound buttons hear their CanExecuteChanged
+        private RelayCommand _infoVehiculeCommand;
+        private RelayCommand _autresPiecesCommand;
+        private RelayCommand _commentairesCommand;
+
         // Upload and delete manager
         private bool _isVisibleUploadDossier;
         private bool _isVisibleDeleteEtatVehicule;
@@ -258,17 +263,17 @@ namespace DorbeNix.ViewModels
         /// <summary>
         /// Command de navigation vers la page infos véhicule
         /// </summary>
-        public ICommand InfoVehiculeCommand => new RelayCommand(async () => await NavigateInfoVehiculePage(), () => !IsInfoVehicule);
+        public ICommand InfoVehiculeCommand => _infoVehiculeCommand ?? (_infoVehiculeCommand = new RelayCommand(async () => await NavigateInfoVehiculePage(), () => !IsInfoVehicule));
 
         /// <summary>
         /// Command de navigation vers la page autres pièces
         /// </summary>
-        public ICommand AutresPiecesCommand => new RelayCommand(async () => await NavigateAutresPiecesPage(), () => !IsAutresPieces);
+        public ICommand AutresPiecesCommand => _autresPiecesCommand ?? (_autresPiecesCommand = new RelayCommand(async () => await NavigateAutresPiecesPage(), () => !IsAutresPieces));
 
         /// <summary>
         /// Command de navigation vers la page commentaires
         /// </summary>
-        public ICommand CommentairesCommand => new RelayCommand(async () => await NavigateCommentairesPage(), () => !IsCommentaires);
+        public ICommand CommentairesCommand => _commentairesCommand ?? (_commentairesCommand = new RelayCommand(async () => await NavigateCommentairesPage(), () => !IsCommentaires));
 
 
         #endregion Commands
