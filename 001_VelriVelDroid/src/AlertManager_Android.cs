@@ -134,9 +134,10 @@ namespace VelriVel.Droid
     {
       Task.Run(async () =>
       {
-        // The 500 ms delay runs off the UI thread before Show is called on the front snackbar.
+        // The 500 ms delay runs off the UI thread before Show is called on the front snackbar;
+        // Clear or a dismissal may have emptied the queue meanwhile.
         await Task.Delay(500);
-        _snackbarsWaiting[0].Show();
+        if (_snackbarsWaiting.Count > 0) _snackbarsWaiting[0].Show();
       });
     }
 

@@ -36,17 +36,22 @@ namespace VelriVel.Droid
       Task.Run(() =>
       {
         Bitmap bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-
-        Bitmap bOut = ThumbnailUtils.ExtractThumbnail(bitmap, thumbnailSize, thumbnailSize);
-
-        using (var outputStream = new FileStream(path, FileMode.Create))
+        Bitmap bOut = null;
+        try
         {
-          // Thumbnails are always written at JPEG quality 50; both bitmaps are recycled before the
-          // stream is closed.
-          bOut.Compress(Bitmap.CompressFormat.Jpeg, 50, outputStream);
+          bOut = ThumbnailUtils.ExtractThumbnail(bitmap, thumbnailSize, thumbnailSize);
 
-          bitmap.Recycle();
-          bOut.Recycle();
+          using (var outputStream = new FileStream(path, FileMode.Create))
+          {
+            // Thumbnails are always written at JPEG quality 50.
+            bOut.Compress(Bitmap.CompressFormat.Jpeg, 50, outputStream);
+          }
+        }
+        finally
+        {
+          // Both bitmaps are recycled, the thumbnail written or not.
+          bitmap?.Recycle();
+          bOut?.Recycle();
         }
       }).Wait();
     }
@@ -85,12 +90,13 @@ namespace VelriVel.Droid
           if (originalWidth >= originalHeight)
           {
             // Integer division factor from the shorter side, e.g. height 3000 with thumbnailSize
-            // 300 gives coef 10, so 4000x3000 becomes 400x300.
-            coef = (int) (thumbnail ? originalHeight / thumbnailSize : coef);
+            // 300 gives coef 10, so 4000x3000 becomes 400x300; at least 1, so a shorter side below
+            // thumbnailSize keeps its dimensions.
+            coef = Math.Max(1, (int) (thumbnail ? originalHeight / thumbnailSize : coef));
           }
           else
           {
-            coef = (int) (thumbnail ? originalWidth / thumbnailSize : coef);
+            coef = Math.Max(1, (int) (thumbnail ? originalWidth / thumbnailSize : coef));
           }
         }
 
@@ -113,9 +119,9 @@ namespace VelriVel.Droid
           }
           if (tempCompressedData.Length <= maxSize) compressedDataUnderMax = tempCompressedData;
 
-          // Stops early only on an exact 204800-byte result; otherwise the search ends when
+          // Stops early on a result within 2400 bytes under 204800; otherwise the search ends when
           // qualityMin passes qualityMax.
-          if (tempCompressedData.Length == maxSize && maxSize - tempCompressedData.Length < 2400)
+          if (tempCompressedData.Length <= maxSize && maxSize - tempCompressedData.Length < 2400)
           {
               foundQuality = true;
           }
