@@ -256,5 +256,29 @@ namespace DorbeNix.Tests
             Assert.DoesNotContain("xy12abc", session.Screen.Render());
             Assert.False(Directory.Exists(Path.Combine(Folder("M1"), "images")));
         }
+
+        [Fact]
+        public void J23_ADossierCreatedAfterADeletionGetsACodeOfItsOwn()
+        {
+            using var session = new Session();
+            session.SignInToHome();
+            foreach (var plate in new[] { "ab12cde", "fg34hij" })
+            {
+                OpenCreatePage(session, "EAD");
+                Submit(session, plate);
+                session.Expect("== PhotoListPage");
+                session.Screen.Back();
+                session.Screen.Back();
+            }
+            session.Screen.AlertAnswers.Enqueue("OUI");
+            session.Tap("Dossiers Raltelin Mobile");
+            session.Tap("ab12cde");
+            session.Tap("Supprimer");
+
+            OpenCreatePage(session, "EAD");
+            Submit(session, "kl56mno");
+            session.Expect("== PhotoListPage");
+            Assert.True(Directory.Exists(Folder("M3")));
+        }
     }
 }

@@ -43,10 +43,12 @@ namespace DorbeNix.Tests
             string kept = TakePhoto(session, "IJ-789-KL");
             session.Screen.Tap(session.Screen.Find("iconnavbar.png"));
             session.Server.StopAsync().Wait();
-            session.Screen.AlertAnswers.Enqueue("1");
             Transfer(session, "IJ-789-KL");
 
-            session.Expect(NotSent("IJ-789-KL"));
+            // The connection check fails: its alert, and no upload starts after it.
+            session.Expect("Veuillez vérifier votre connexion internet.");
+            session.Screen.Answer("1");
+            Assert.False(session.Screen.WaitFor(NotSent("IJ-789-KL"), TimeSpan.FromSeconds(3)));
             Assert.True(File.Exists(kept));
         }
 

@@ -825,7 +825,7 @@ namespace DorbeNix.ViewModels {
         private void WriteDossier() {
             Logger.Debug("Writing dossier...");
             var dossier = new Dossier() {
-                Code = $"M{_dossierService.GetAllDossierMobile().Count + 1}",
+                Code = $"M{_dossierService.GetAllDossierMobile().Select(d => int.Parse(d.Code.Substring(1))).DefaultIfEmpty().Max() + 1}",
                 CodeGarage = Settings.CodeGarage,
                 Immatriculation = Immatriculation.Replace(" ", string.Empty).Trim(),
                 Nomclient = ClientName,
@@ -854,15 +854,15 @@ namespace DorbeNix.ViewModels {
         }
 
         private string SelectMobilePhoneNumber() {
-            // The patterns are not anchored, so any number that contains "06" or "07" qualifies.
+            // The patterns are anchored, so only a number that starts with "06" or "07" qualifies.
             // The mobile number is tried first, then the landline. The method returns null when
             // neither matches, and that null hides the SMS menu.
             if (!string.IsNullOrWhiteSpace(SelectedDossier.TelephonePortable)
-                && Regex.IsMatch(SelectedDossier.TelephonePortable, "0[67].*")
+                && Regex.IsMatch(SelectedDossier.TelephonePortable, "^0[67].*")
             ) {
                 return SelectedDossier.TelephonePortable;
             } else if (!string.IsNullOrWhiteSpace(SelectedDossier.TelephoneFixe)
-                && Regex.IsMatch(SelectedDossier.TelephoneFixe, "0[67].*")
+                && Regex.IsMatch(SelectedDossier.TelephoneFixe, "^0[67].*")
             ) {
                 return SelectedDossier.TelephoneFixe;
             }
@@ -1060,6 +1060,7 @@ namespace DorbeNix.ViewModels {
                             BarTextColor = Color.White
                         };
                         await base.NavigateHome();
+                        return;
                     } catch (Exception exception) {
                         UnMonitorInternetConnection();
                         Logger.Debug(exception);
@@ -1067,6 +1068,7 @@ namespace DorbeNix.ViewModels {
                         await OnUploadCancelled();
                         await Application.Current.MainPage.DisplayAlert("Erreur de transfert",
                             "Veuillez vérifier votre connexion internet.", "OK");
+                        return;
                     }
 
                     var uploadTask = Task.Run(async () => {
@@ -1146,6 +1148,7 @@ namespace DorbeNix.ViewModels {
                             BarTextColor = Color.White
                         };
                         await base.NavigateHome();
+                        return;
                     } catch (Exception exception) {
                         UnMonitorInternetConnection();
                         Logger.Debug(exception);
@@ -1153,6 +1156,7 @@ namespace DorbeNix.ViewModels {
                         await OnUploadCancelled();
                         await Application.Current.MainPage.DisplayAlert("Erreur de transfert",
                             "Veuillez vérifier votre connexion internet.", "OK");
+                        return;
                     }
 
                     var uploadTask = Task.Run(async () => {
@@ -1215,14 +1219,16 @@ namespace DorbeNix.ViewModels {
                         throw task.Exception;
                     }
                     cancellationToken.ThrowIfCancellationRequested();
-                    // The dossier is cleaned only after a successful send, so photos that failed
-                    // to upload stay on the phone for the next try.
-                    CleanDossier(dossier);
-                    DisplayAlert(string.Format("Le dossier [{0}]\n a été envoyé.",
-                        dossier.Immatriculation), string.Empty, 3);
-                    // The lists are reloaded after each dossier, so during an upload-all the
-                    // counts and tabs update dossier by dossier.
-                    await GetDossiers();
+                    await Device.InvokeOnMainThreadAsync(async () => {
+                        // The dossier is cleaned only after a successful send, so photos that failed
+                        // to upload stay on the phone for the next try.
+                        CleanDossier(dossier);
+                        DisplayAlert(string.Format("Le dossier [{0}]\n a été envoyé.",
+                            dossier.Immatriculation), string.Empty, 3);
+                        // The lists are reloaded after each dossier, so during an upload-all the
+                        // counts and tabs update dossier by dossier.
+                        await GetDossiers();
+                    });
                 }, cancellationToken).Unwrap();
             } catch (Exception exception) {
                 Logger.Debug(exception);
@@ -1288,9 +1294,9 @@ namespace DorbeNix.ViewModels {
                     // token.
                     if (!cancellationToken.IsCancellationRequested) {
                         try {
-                            await Task.Run(async () => {
+                            await Device.InvokeOnMainThreadAsync(async () => {
                                 await GetDossiers();
-                            }, cancellationToken);
+                            });
                         } catch (Exception exception) {
                             Logger.Debug(exception);
                             await Application.Current.MainPage.DisplayAlert("Mise à jour impossible",
@@ -1361,9 +1367,9 @@ namespace DorbeNix.ViewModels {
                 await _navigationService.PushPopupAsync(new PopupAlertImmat());
             } else {
                 // Spaces are removed so the plate is matched the same way it is stored by
-                // WriteDossier. This match is case-sensitive, unlike the search box.
-                string searchImmatriculation = Immatriculation.Replace(" ", string.Empty).Trim();
-                var existingDossiers = AllDossiers.Where(d => d.Immatriculation.Contains(searchImmatriculation)).ToList();
+                // WriteDossier. This match ignores case, as the search box does.
+                string searchImmatriculation = Immatriculation.Replace(" ", string.Empty).Trim().ToLower();
+                var existingDossiers = AllDossiers.Where(d => d.Immatriculation.ToLower().Contains(searchImmatriculation)).ToList();
                 ExistingDossierArianeDisplayedList = new ItemsChangeObservableCollection<Dossier>(existingDossiers);
                 // Each row is 42 high and the total is capped at 210, which is five rows. For
                 // example, 3 matches give 126 and 8 matches give 210.
