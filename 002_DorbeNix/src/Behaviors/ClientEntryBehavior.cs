@@ -36,10 +36,9 @@ namespace DorbeNix.Behaviors
             }
             else
             {
-                // The last character and then the whole text are tested, so a bad character
-                // typed in the middle or pasted is reverted too.
-                char lastChar = text[text.Length - 1];
-                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase) || !Regex.IsMatch(text, "^[a-z0-9\\s]*$", RegexOptions.IgnoreCase))
+                // The whole text is tested, so a bad character typed in the middle or pasted is
+                // reverted too.
+                if (!Regex.IsMatch(text, "^[a-z0-9\\s]*$", RegexOptions.IgnoreCase))
                 {
                     element.Text = args.OldTextValue;
                 }

@@ -38,11 +38,9 @@ namespace DorbeNix.Behaviors
             }
             else
             {
-                // The last character of the space-stripped text is tested, so a trailing space
-                // checks the character before it; then the whole text, so a bad character typed in
-                // the middle or pasted is reverted too.
-                char lastChar = text[text.Length - 1];
-                if (!Regex.IsMatch(lastChar.ToString(), "[a-z0-9\\s]", RegexOptions.IgnoreCase) || !Regex.IsMatch(text, "^[a-z0-9]*$", RegexOptions.IgnoreCase))
+                // The whole space-stripped text is tested, so a trailing space is accepted and a
+                // bad character typed in the middle or pasted is reverted.
+                if (!Regex.IsMatch(text, "^[a-z0-9]*$", RegexOptions.IgnoreCase))
                 {
                     element.Text = args.OldTextValue;
                 }

@@ -38,10 +38,10 @@ namespace DorbeNix.Behaviors
             }
             else
             {
-                char lastChar = text[text.Length - 1];
-                // A trailing space typed by the user fails this test and is reverted, and so does
-                // a non-digit typed or pasted anywhere in the text.
-                if (!Regex.IsMatch(lastChar.ToString(), "[0-9]", RegexOptions.IgnoreCase) || !Regex.IsMatch(text, "^[0-9 ]*$"))
+                // Digits and the inserted space only, ending on a digit: a trailing space typed by
+                // the user fails this test and is reverted, and so does a non-digit typed or pasted
+                // anywhere in the text.
+                if (!Regex.IsMatch(text, "^[0-9 ]*[0-9]$"))
                 {
                     element.Text = args.OldTextValue;
                 }

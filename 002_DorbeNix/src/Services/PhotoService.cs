@@ -114,7 +114,7 @@ namespace DorbeNix.Services
                 using (var memory = new System.IO.MemoryStream())
                 {
                     using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
-                    rotated.CopyTo(memory);
+                        rotated.CopyTo(memory);
                     DependencyService.Get<IPhotoResizer>().CreateThumbnail(memory.ToArray(), fileThumbnailsPath, 500);
                    
                 }
@@ -126,7 +126,7 @@ namespace DorbeNix.Services
                 {
 
                     using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
-                    rotated.CopyTo(memory);
+                        rotated.CopyTo(memory);
                     DependencyService.Get<IPhotoResizer>().ResizeImage(memory.ToArray(), fileThumbnailsPath);
                 }
             }
