@@ -39,7 +39,8 @@ namespace DorbeNix.Tests
             Screen.Tap(Screen.Find("[Valider]"));
         }
 
-        /// <summary>A first sign-in through the terms and the help slides, to the home page.</summary>
+        /// <summary>A first sign-in through the terms and the help slides, to the home page once its first refresh has ended
+        /// (its loader gives way to Actualiser again), as a user waits for it: a dossier tapped during a refresh is ignored.</summary>
         public void SignInToHome(string login = "garage.dupont", string password = "Dupont2026")
         {
             SignIn(login, password);
@@ -48,6 +49,7 @@ namespace DorbeNix.Tests
             Expect("Passer");
             Screen.Tap(Screen.Find("Passer"));
             Expect("== HomePage");
+            Expect("Actualiser");
         }
 
         public void Expect(string text)
