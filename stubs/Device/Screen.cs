@@ -436,7 +436,7 @@ namespace Phone
         {
             for (var folder = new DirectoryInfo(AppContext.BaseDirectory); folder != null; folder = folder.Parent)
             {
-                var drawable = Path.Combine(folder.FullName, "001_VelriVelDroid", "Resources", "drawable");
+                var drawable = Path.Combine(folder.FullName, "VelriVel.Droid", "Resources", "drawable");
                 if (Directory.Exists(drawable))
                     return new HashSet<string>(Directory.GetFiles(drawable).Select(path => Path.GetFileNameWithoutExtension(path).ToLowerInvariant()));
             }
