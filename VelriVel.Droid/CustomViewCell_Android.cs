@@ -10,15 +10,13 @@ using ViewCellRenderer = Xamarin.Forms.Platform.Android.ViewCellRenderer;
 namespace VelriVel.Droid
 {
   /// <summary>
-  /// Renders list cells through the default renderer, reading the cell's binding context before the
-  /// base class builds the native view.
+  /// Renders list cells through the default renderer.
   /// </summary>
   public class CustomViewCell_Android : ViewCellRenderer
   {
     protected override global::Android.Views.View GetCellCore(Cell item, global::Android.Views.View convertView, ViewGroup parent,
       Context context)
     {
-      var _ = item.BindingContext;
       return base.GetCellCore(item, convertView, parent, context);
     }
   }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using DorbeNix.Common;
 using DorbeNix.Interfaces;
 using Android.Graphics;
 using Android.Media;
@@ -36,22 +37,22 @@ namespace VelriVel.Droid
       Task.Run(() =>
       {
         Bitmap bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-        Bitmap bOut = null;
+        Bitmap thumbnailBitmap = null;
         try
         {
-          bOut = ThumbnailUtils.ExtractThumbnail(bitmap, thumbnailSize, thumbnailSize);
+          thumbnailBitmap = ThumbnailUtils.ExtractThumbnail(bitmap, thumbnailSize, thumbnailSize);
 
           using (var outputStream = new FileStream(path, FileMode.Create))
           {
             // Thumbnails are always written at JPEG quality 50.
-            bOut.Compress(Bitmap.CompressFormat.Jpeg, 50, outputStream);
+            thumbnailBitmap.Compress(Bitmap.CompressFormat.Jpeg, 50, outputStream);
           }
         }
         finally
         {
           // Both bitmaps are recycled, the thumbnail written or not.
           bitmap?.Recycle();
-          bOut?.Recycle();
+          thumbnailBitmap?.Recycle();
         }
       }).Wait();
     }
@@ -77,7 +78,7 @@ namespace VelriVel.Droid
         int qualityMin = 0;
         int quality = qualityMax;
         bool foundQuality = false;
-        var maxSize = 200 * 1024; //204800
+        var maxSize = ConstantList.ImageFileMaxSize;
 
         originalBitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
         float originalWidth = originalBitmap.Width,
