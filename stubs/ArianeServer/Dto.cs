@@ -1,5 +1,5 @@
 // Stands in for the Ariane back-office: the JSON shapes its REST endpoints read and write, as the app's
-// rest clients (002_DorbeNix/src/RestClient) send and parse them. Property names are the app's member names.
+// rest clients (DorbeNix/RestClient) send and parse them. Property names are the app's member names.
 using System.Text.Json.Nodes;
 
 namespace ArianeServer;
