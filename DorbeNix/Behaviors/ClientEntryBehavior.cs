@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using DorbeNix.Common;
 
 namespace DorbeNix.Behaviors
 {
@@ -30,7 +31,7 @@ namespace DorbeNix.Behaviors
 
             var text = element.Text;
 
-            if (text.Length > 100)
+            if (text.Length > ConstantList.ClientMaxLength)
             {
                 element.Text = args.OldTextValue;
             }

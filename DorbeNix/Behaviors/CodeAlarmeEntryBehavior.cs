@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using DorbeNix.Common;
 
 namespace DorbeNix.Behaviors
 {
@@ -28,7 +29,7 @@ namespace DorbeNix.Behaviors
 
             var text = element.Text;
 
-            if (text.Length > 10)
+            if (text.Length > ConstantList.CodeAlarmeMaxLength)
             {
                 element.Text = args.OldTextValue;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using DorbeNix.Common;
 
 namespace DorbeNix.Behaviors
 {
@@ -32,7 +33,7 @@ namespace DorbeNix.Behaviors
             // Spaces are not counted toward the length limit, so "AB 123 CD" counts as 7.
             var text = element.Text.Replace(" ", string.Empty);
 
-            if (text.Length > 15)
+            if (text.Length > ConstantList.ImmatMaxLength)
             {
                 element.Text = args.OldTextValue;
             }

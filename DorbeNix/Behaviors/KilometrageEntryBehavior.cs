@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using DorbeNix.Common;
 
 namespace DorbeNix.Behaviors
 {
@@ -48,10 +49,10 @@ namespace DorbeNix.Behaviors
                 else
                 {
                     var textWithEmptySpace = text.Replace(" ", "");
-                    if(textWithEmptySpace.Length > 3)
+                    if(textWithEmptySpace.Length > ConstantList.KilometrageThousandSplit)
                     {
-                        var text1 = textWithEmptySpace.Substring(0, textWithEmptySpace.Length - 3);
-                        var text2 = textWithEmptySpace.Substring(textWithEmptySpace.Length - 3);
+                        var text1 = textWithEmptySpace.Substring(0, textWithEmptySpace.Length - ConstantList.KilometrageThousandSplit);
+                        var text2 = textWithEmptySpace.Substring(textWithEmptySpace.Length - ConstantList.KilometrageThousandSplit);
                         // Setting Text raises TextChanged again; the second pass yields the same
                         // text, so it settles.
                         element.Text = text1 + " " + text2;

@@ -1,5 +1,6 @@
 using SQLite;
 using SQLiteNetExtensions.Attributes;
+using DorbeNix.Common;
 
 namespace DorbeNix.Models
 {
@@ -338,22 +339,22 @@ namespace DorbeNix.Models
             Val100 = false;
 
             NonPreciseColor = "#b3b3b3";
-            NonPreciseRadius = 0;
+            NonPreciseRadius = ConstantList.CarburantSquareRadius;
 
             Val0Color = "#b3b3b3";
-            Val0Radius = 0;
+            Val0Radius = ConstantList.CarburantSquareRadius;
 
             Val25Color = "#b3b3b3";
-            Val25Radius = 0;
+            Val25Radius = ConstantList.CarburantSquareRadius;
 
             Val50Color = "#b3b3b3";
-            Val50Radius = 0;
+            Val50Radius = ConstantList.CarburantSquareRadius;
 
             Val75Color = "#b3b3b3";
-            Val75Radius = 0;
+            Val75Radius = ConstantList.CarburantSquareRadius;
 
             Val100Color = "#b3b3b3";
-            Val100Radius = 0;
+            Val100Radius = ConstantList.CarburantSquareRadius;
         }
 
         public void UpdateCheckBox()
@@ -365,40 +366,40 @@ namespace DorbeNix.Models
             // raises its own notification, so one call can raise several events.
             switch (NiveauCarburant)
             {
-                case "0":
+                case ConstantList.Carburant0:
                     Val0 = true;
                     Val0Color = "#ff6600";
-                    Val0Radius = 5;
+                    Val0Radius = ConstantList.CarburantRoundedRadius;
                     break;
-                case "25":
-                case "1":
+                case ConstantList.Carburant25:
+                case ConstantList.Carburant25Bis:
                     Val25 = true;
                     Val25Color = "#ff6600";
-                    Val25Radius = 5;
+                    Val25Radius = ConstantList.CarburantRoundedRadius;
                     break;
-                case "50":
-                case "2":
+                case ConstantList.Carburant50:
+                case ConstantList.Carburant50Bis:
                     Val50 = true;
                     Val50Color = "#ff6600";
-                    Val50Radius = 5;
+                    Val50Radius = ConstantList.CarburantRoundedRadius;
                     break;
-                case "75":
-                case "3":
+                case ConstantList.Carburant75:
+                case ConstantList.Carburant75Bis:
                     Val75 = true;
                     Val75Color = "#ff6600";
-                    Val75Radius = 5;
+                    Val75Radius = ConstantList.CarburantRoundedRadius;
                     break;
-                case "100":
-                case "4":
+                case ConstantList.Carburant100:
+                case ConstantList.Carburant100Bis:
                     Val100 = true;
                     Val100Color = "#ff6600";
-                    Val100Radius = 5;
+                    Val100Radius = ConstantList.CarburantRoundedRadius;
                     break;
                 // Null reselects NonPrecise, matching the initial display state.
-                case null:
+                case ConstantList.CarburantNonPrecise:
                     NonPrecise = true;
                     NonPreciseColor = "#ff6600";
-                    NonPreciseRadius = 5;
+                    NonPreciseRadius = ConstantList.CarburantRoundedRadius;
                     break;
             }
         }

@@ -46,7 +46,7 @@ namespace DorbeNix.RestClient
                         // loop moves on to the next server.
                         UserStatus currentUserStatus = await flurlClient.BaseUrl
                             .WithHeaders(new { Accept = "application/json" })
-                            .WithTimeout(10)
+                            .WithTimeout(ConstantList.HttpMediumTimeout)
                             .PostJsonAsync(user,
                             cancellationToken: cancellationToken,
                             completionOption: HttpCompletionOption.ResponseContentRead)
@@ -54,13 +54,13 @@ namespace DorbeNix.RestClient
 
                         // Status "1" is accepted: the server key is stored as Trigramme on the
                         // result.
-                        if (currentUserStatus != null && "1".Equals(currentUserStatus.CodeStatut))
+                        if (currentUserStatus != null && ConstantList.AuthenticationOK.Equals(currentUserStatus.CodeStatut))
                         {
                             currentUserStatus.Trigramme = entry.Key;
                             Settings.ArianeUrl = entry.Value;
                             return currentUserStatus;
                         }
-                        else if (currentUserStatus != null && !"2".Equals(currentUserStatus.CodeStatut))
+                        else if (currentUserStatus != null && !ConstantList.AuthenticationKO.Equals(currentUserStatus.CodeStatut))
                         {
                             userStatus = currentUserStatus;
                         }

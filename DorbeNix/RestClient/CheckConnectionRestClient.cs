@@ -66,7 +66,7 @@ namespace DorbeNix.RestClient
                     x_mobile_version = ConstantList.VersionApplication,
                     Accept = "application/json"
                 })
-                .WithTimeout(5)
+                .WithTimeout(ConstantList.HttpQuickTimeout)
                 .GetJsonAsync<CheckConnectionDto>(
                 cancellationToken,
                 completionOption: HttpCompletionOption.ResponseContentRead);

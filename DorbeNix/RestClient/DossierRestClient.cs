@@ -66,7 +66,7 @@ namespace DorbeNix.RestClient
             // keeps its local dossiers instead of taking an empty list for the server's.
             var response = await _flurlClient.BaseUrl
                 .WithHeaders(new { jsessionid = Settings.ArianeToken, Accept = "application/json" })
-                .WithTimeout(60)
+                .WithTimeout(ConstantList.HttpTimeout)
                 .GetAsync(cancellationToken: new CancellationToken(),
                            completionOption: HttpCompletionOption.ResponseContentRead);
 

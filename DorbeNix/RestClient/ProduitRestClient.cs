@@ -33,7 +33,7 @@ namespace DorbeNix.RestClient
             var result = new ProduitUrlDto();
 
             var response = await _flurlClient.BaseUrl
-                    .WithTimeout(10)
+                    .WithTimeout(ConstantList.HttpMediumTimeout)
                     .AllowAnyHttpStatus()
                     .GetAsync(cancellationToken: new CancellationToken(),
                     completionOption: HttpCompletionOption.ResponseContentRead);

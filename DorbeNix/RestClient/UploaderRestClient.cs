@@ -43,7 +43,7 @@ namespace DorbeNix.RestClient
             {
                 UploadTokenDto response = await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.ArianeToken, Accept = "application/json" })
-                    .WithTimeout(60)
+                    .WithTimeout(ConstantList.HttpTimeout)
                     .GetJsonAsync<UploadTokenDto>(
                     cancellationToken: cancellationToken,
                     completionOption: HttpCompletionOption.ResponseContentRead);
@@ -70,7 +70,7 @@ namespace DorbeNix.RestClient
 
                 UploadSessionResponse response = await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.UploaderToken.Token.ToString(), Accept = "application/json" })
-                    .WithTimeout(60)
+                    .WithTimeout(ConstantList.HttpTimeout)
                     .AllowHttpStatus(new HttpStatusCode[] { HttpStatusCode.NotFound, HttpStatusCode.Conflict })
                     .GetJsonAsync<UploadSessionResponse>(
                     cancellationToken: cancellationToken,
@@ -108,7 +108,7 @@ namespace DorbeNix.RestClient
             {
                 UploadSessionResponse response = await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.UploaderToken.Token.ToString(), x_mobile_origin = "ARIANE", x_mobile_version = "ATM", Accept = "application/json" })
-                    .WithTimeout(60)
+                    .WithTimeout(ConstantList.HttpTimeout)
                     .AllowHttpStatus(new HttpStatusCode[] { HttpStatusCode.NotFound, HttpStatusCode.ExpectationFailed })
                     .PostJsonAsync(new UploadSessionInitRequest(dossier),
                     cancellationToken: cancellationToken,
@@ -148,7 +148,7 @@ namespace DorbeNix.RestClient
                 Logger.Debug($"Uploading {data.Length} bytes");
                 UploadFileResponse response = await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.UploaderToken.Token.ToString(), x_file = fileName, x_file_size = data.Length, Accept = "application/json" })
-                    .WithTimeout(60)
+                    .WithTimeout(ConstantList.HttpTimeout)
                     .AllowHttpStatus(new HttpStatusCode[] { HttpStatusCode.NotFound, HttpStatusCode.ExpectationFailed, HttpStatusCode.Conflict })
                     .SendAsync(HttpMethod.Post,
                     BuildContent(fileName, data),
@@ -186,7 +186,7 @@ namespace DorbeNix.RestClient
                 Logger.Debug($"Uploading {data.Length} bytes");
                 UploadFileResponse response = await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.UploaderToken.Token.ToString(), x_file = fileName, x_file_size = data.Length, x_file_globalsize = fileSize, Accept = "application/json" })
-                    .WithTimeout(60)
+                    .WithTimeout(ConstantList.HttpTimeout)
                     .AllowHttpStatus(new HttpStatusCode[] { HttpStatusCode.NotFound, HttpStatusCode.ExpectationFailed, HttpStatusCode.Conflict })
                     .SendAsync(HttpMethod.Post,
                     BuildContent(fileName, data),

@@ -115,7 +115,7 @@ namespace DorbeNix.Services
                 {
                     using (var rotated = media.GetStreamWithImageRotatedForExternalStorage())
                         rotated.CopyTo(memory);
-                    DependencyService.Get<IPhotoResizer>().CreateThumbnail(memory.ToArray(), fileThumbnailsPath, 500);
+                    DependencyService.Get<IPhotoResizer>().CreateThumbnail(memory.ToArray(), fileThumbnailsPath, ConstantList.ThumbnailSize);
                    
                 }
             }

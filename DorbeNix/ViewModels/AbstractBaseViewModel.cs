@@ -66,7 +66,7 @@ namespace DorbeNix.ViewModels
         /// Older iPhone models listed in ConstantList get 20 extra points of status bar height;
         /// every other model gets 0.
         /// </summary>
-        protected int _statusBarExtraHeight = (ConstantList.Model_iPhone_Old.Any(model => model.Equals(Xamarin.Essentials.DeviceInfo.Model))) ? 20 : 0;
+        protected int _statusBarExtraHeight = (ConstantList.Model_iPhone_Old.Any(model => model.Equals(Xamarin.Essentials.DeviceInfo.Model))) ? ConstantList.Model_iPhone_Old_StatusBarExtraHeight : 0;
 
         #endregion
 
@@ -529,7 +529,7 @@ namespace DorbeNix.ViewModels
 
         #region Methods
 
-        public void DisplayAlert(string title, string message, int duration = 3)
+        public void DisplayAlert(string title, string message, int duration = ConstantList.AlertDurationLong)
         {
             DependencyService.Get<IAlertManager>().Alert(title, message, duration);
         }
@@ -922,7 +922,7 @@ namespace DorbeNix.ViewModels
 
                 // The short delay gives the loading indicator a chance to appear before the save
                 // work starts.
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 SelectedDossier.EtatVehicule.ResetSequence();
 
@@ -943,7 +943,7 @@ namespace DorbeNix.ViewModels
 
                 // IsSaving stays true a little longer so that a repeated tap during navigation is
                 // ignored.
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 IsSaving = false;
             }

@@ -95,7 +95,7 @@ namespace DorbeNix.ViewModels
             {
                 // The server address field appears from the 20th tap on and stays visible until
                 // the counter is reset.
-                IsVisibleHiddenUrl = value >= 20;
+                IsVisibleHiddenUrl = value >= ConstantList.HiddenUrlMinimumTap;
                 Set(() => NbHiddenTap, ref _nbHiddenTap, value); 
             }
         }
@@ -282,7 +282,7 @@ namespace DorbeNix.ViewModels
                     // bad input.
                     switch (Settings.CodeStatus)
                     {
-                        case "1":
+                        case ConstantList.AuthenticationOK:
                             Settings.IsConnected = true;
                             Settings.Login = CurrentUser.Login;
                             Settings.Password = CurrentUser.Password;
@@ -308,7 +308,7 @@ namespace DorbeNix.ViewModels
                                 await _navigationService.PushPopupAsync(new PopupCGU());
                             }
                             break;
-                        case "3":
+                        case ConstantList.AuthenticationVersionKO:
                             await Application.Current.MainPage.DisplayAlert("Identification impossible", Settings.CodeStatusMessage, "OK");
                             ResetSettings();
 
@@ -317,11 +317,11 @@ namespace DorbeNix.ViewModels
                             else
                                 DependencyService.Get<IOpenStore>().OpenStore();
                             break;
-                        case "4":
+                        case ConstantList.AuthenticationAbonnementKO:
                             ResetSettings();
                             await Application.Current.MainPage.DisplayAlert("Identification impossible", "Votre abonnement est terminé.", "OK");
                             break;
-                        case "2":
+                        case ConstantList.AuthenticationKO:
                         default:
                             ResetSettings();
                             await Application.Current.MainPage.DisplayAlert("Identification impossible", "Veuillez vérifier votre saisie.", "OK");

@@ -1,3 +1,4 @@
+using DorbeNix.Common;
 using DorbeNix.CustomTypes;
 using DorbeNix.Interfaces;
 using DorbeNix.Models;
@@ -142,10 +143,10 @@ namespace DorbeNix.ViewModels
         {
             // This gives a short press flash on the home button, 0.15 then 0, for about 200 ms
             // before leaving.
-            OpacityButtonHome = 0.15f;
-            await Task.Delay(100);
-            OpacityButtonHome = 0;
-            await Task.Delay(100);
+            OpacityButtonHome = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityButtonHome = ConstantList.OpacityDefault;
+            await Task.Delay(ConstantList.AnimationDelay);
             // PhotoList may be null if the gallery was never built.
             if (PhotoList != null) PhotoList.Clear();
             await base.NavigateHome();

@@ -1,3 +1,4 @@
+using DorbeNix.Common;
 using DorbeNix.Enums;
 using DorbeNix.Interfaces;
 using DorbeNix.Models;
@@ -202,27 +203,27 @@ namespace DorbeNix.ViewModels
         /// <summary>
         /// Command de sélection de l'usure des pneus 0 %
         /// </summary>
-        public ICommand UsurePneu0Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu("0", zone));
+        public ICommand UsurePneu0Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu(ConstantList.UsurePneu0, zone));
 
         /// <summary>
         /// Command de sélection de l'usure des pneus 25 %
         /// </summary>
-        public ICommand UsurePneu25Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu("25", zone));
+        public ICommand UsurePneu25Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu(ConstantList.UsurePneu25, zone));
 
         /// <summary>
         /// Command de sélection de l'usure des pneus 50 %
         /// </summary>
-        public ICommand UsurePneu50Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu("50", zone));
+        public ICommand UsurePneu50Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu(ConstantList.UsurePneu50, zone));
 
         /// <summary>
         /// Command de sélection de l'usure des pneus 75 %
         /// </summary>
-        public ICommand UsurePneu75Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu("75", zone));
+        public ICommand UsurePneu75Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu(ConstantList.UsurePneu75, zone));
 
         /// <summary>
         /// Command de sélection de l'usure des pneus 100 %
         /// </summary>
-        public ICommand UsurePneu100Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu("100", zone));
+        public ICommand UsurePneu100Command => new RelayCommand<Zone>(async (Zone zone) => await UpdateUsurePneu(ConstantList.UsurePneu100, zone));
 
         /// <summary>
         /// Command de sélection de l'usure du carburant non précisé
@@ -232,27 +233,27 @@ namespace DorbeNix.ViewModels
         /// <summary>
         /// Command de sélection de l'usure du carburant 0 %
         /// </summary>
-        public ICommand Carburant0Command => new RelayCommand(async () => await UpdateCarburant("0"));
+        public ICommand Carburant0Command => new RelayCommand(async () => await UpdateCarburant(ConstantList.Carburant0));
 
         /// <summary>
         /// Command de sélection de l'usure du carburant 25 %
         /// </summary>
-        public ICommand Carburant25Command => new RelayCommand(async () => await UpdateCarburant("25"));
+        public ICommand Carburant25Command => new RelayCommand(async () => await UpdateCarburant(ConstantList.Carburant25));
 
         /// <summary>
         /// Command de sélection de l'usure du carburant 50 %
         /// </summary>
-        public ICommand Carburant50Command => new RelayCommand(async () => await UpdateCarburant("50"));
+        public ICommand Carburant50Command => new RelayCommand(async () => await UpdateCarburant(ConstantList.Carburant50));
 
         /// <summary>
         /// Command de sélection de l'usure du carburant 75 %
         /// </summary>
-        public ICommand Carburant75Command => new RelayCommand(async () => await UpdateCarburant("75"));
+        public ICommand Carburant75Command => new RelayCommand(async () => await UpdateCarburant(ConstantList.Carburant75));
 
         /// <summary>
         /// Command de sélection de l'usure du carburant 100 %
         /// </summary>
-        public ICommand Carburant100Command => new RelayCommand(async () => await UpdateCarburant("100"));
+        public ICommand Carburant100Command => new RelayCommand(async () => await UpdateCarburant(ConstantList.Carburant100));
 
         /// <summary>
         /// Command de suppression de l'état véhicule
@@ -495,7 +496,7 @@ namespace DorbeNix.ViewModels
             // they check !IsSaving.
             IsSaving = true;
             IsLoading = true;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             // Supprimer les stacked photos après Upload
             SelectedDossier.EtatVehicule.ResetSequence();
@@ -511,7 +512,7 @@ namespace DorbeNix.ViewModels
             SelectedDossier.EtatVehicule.Modified = false;
 
             IsLoading = false;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             IsSaving = false;
 
             // Communiquer l'uplod du dossier sélectionné
@@ -574,7 +575,7 @@ namespace DorbeNix.ViewModels
             if (!IsSaving)
             {
                 IsLoading = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 ShowInfoVehicule();
                 // CurrentZone is cleared because extra pages do not belong to any zone.
@@ -582,7 +583,7 @@ namespace DorbeNix.ViewModels
                 await _navigationService.NavigateTo(new InfoVehiculePage());
 
                 IsLoading = false;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
             }
         }
 
@@ -595,14 +596,14 @@ namespace DorbeNix.ViewModels
             if (!IsSaving)
             {
                 IsLoading = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 ShowAutresPieces();
                 SelectedDossier.EtatVehicule.CurrentZone = null;
                 await _navigationService.NavigateTo(new AutresPiecesPage());
 
                 IsLoading = false;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
             }
         }
 
@@ -615,14 +616,14 @@ namespace DorbeNix.ViewModels
             if (!IsSaving)
             {
                 IsLoading = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 ShowCommentaires();
                 SelectedDossier.EtatVehicule.CurrentZone = null;
                 await _navigationService.NavigateTo(new CommentairesPage());
 
                 IsLoading = false;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
             }
         }
 
@@ -635,14 +636,14 @@ namespace DorbeNix.ViewModels
             if (!IsSaving)
             {
                 IsLoading = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
 
                 // The tyre wear page covers all zones, so no single zone is current.
                 SelectedDossier.EtatVehicule.CurrentZone = null;
                 await _navigationService.NavigateTo(new UsurePneusPage());
 
                 IsLoading = false;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
             }
         }
 
@@ -768,9 +769,9 @@ namespace DorbeNix.ViewModels
             // Clicked is set and then cleared with short pauses so the button press animation can
             // play before navigation starts.
             selectedZone.Clicked = true;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             selectedZone.Clicked = false;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             // First navigation ?
             if (selectedZone.Sequence == 0)
@@ -832,7 +833,7 @@ namespace DorbeNix.ViewModels
             // to render before the navigation work runs. The same pattern appears in the other
             // navigation methods.
             IsLoading = true;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             if (SelectedDossier.EtatVehicule.CurrentZone != null)
             {
@@ -863,7 +864,7 @@ namespace DorbeNix.ViewModels
             }
 
             IsLoading = false;
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
         }
 
         /// <summary>
@@ -986,10 +987,10 @@ namespace DorbeNix.ViewModels
         private async Task NavigateHomePage()
         {
             // Petite pause pour voir l'animation du bouton home
-            OpacityButtonHome = 0.15f;
-            await Task.Delay(100);
-            OpacityButtonHome = 0f;
-            await Task.Delay(100);
+            OpacityButtonHome = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityButtonHome = ConstantList.OpacityDefault;
+            await Task.Delay(ConstantList.AnimationDelay);
             await CancelToHomePage();
         }
 
@@ -1011,10 +1012,10 @@ namespace DorbeNix.ViewModels
                 if (!save)
                 {
                     IsLoading = true;
-                    await Task.Delay(100);
+                    await Task.Delay(ConstantList.AnimationDelay);
                     await SaveEtatVehiculeAndNavigateHomePage();
                     IsLoading = false;
-                    await Task.Delay(100);
+                    await Task.Delay(ConstantList.AnimationDelay);
                 }
                 else
                 {

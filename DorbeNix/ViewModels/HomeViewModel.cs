@@ -433,10 +433,10 @@ namespace DorbeNix.ViewModels {
         public bool ButtonClicked { get; set; }
 
         public async override Task NavigateHome() {
-            OpacityButtonHome = 0.15f;
-            await Task.Delay(100);
-            OpacityButtonHome = 0.00f;
-            await Task.Delay(100);
+            OpacityButtonHome = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityButtonHome = ConstantList.OpacityDefault;
+            await Task.Delay(ConstantList.AnimationDelay);
             // Custom home page load
             if (_navigationService.GetCurrentPage() is HomePage) {
                 SearchText = string.Empty;
@@ -506,7 +506,7 @@ namespace DorbeNix.ViewModels {
             var dossierArianeTruncatedList = new List<Dossier>();
             // Only the first 10 back-office dossiers are displayed. RefreshFooter shows the footer
             // when there are more than 10.
-            for (var i = 0; i < DossierArianeList.Count && i < 10; i++) {
+            for (var i = 0; i < DossierArianeList.Count && i < ConstantList.DossierListMaxSize; i++) {
                 dossierArianeTruncatedList.Add(DossierArianeList[i]);
             }
             DossierArianeDisplayedList = new ItemsChangeObservableCollection<Dossier>(dossierArianeTruncatedList);
@@ -580,9 +580,9 @@ namespace DorbeNix.ViewModels {
 
         private async Task CallClient() {
             ColorButtonCallClient = "#b3b3b3";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             ColorButtonCallClient = "#ffffff";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             if (CrossMessaging.IsSupported) {
                 var phoneCallTask = CrossMessaging.Current.PhoneDialer;
                 if (!string.IsNullOrWhiteSpace(SelectedDossier.TelephonePortable)) {
@@ -595,9 +595,9 @@ namespace DorbeNix.ViewModels {
 
         private async Task MessageClient() {
             ColorButtonMessageClient = "#b3b3b3";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             ColorButtonMessageClient = "#ffffff";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             if (CrossMessaging.IsSupported) {
                 var smsMessenger = CrossMessaging.Current.SmsMessenger;
                 smsMessenger.SendSms(SelectMobilePhoneNumber(), string.Empty);
@@ -784,8 +784,8 @@ namespace DorbeNix.ViewModels {
         private void RefreshFooter() {
             // The footer appears only when the list has been cut to 10 entries. It takes 60 units
             // of height when shown and 0 otherwise.
-            IsVisibleDossiersListFooter = DossierArianeList.Count > 10;
-            DossiersListFooterHeight = IsVisibleDossiersListFooter ? 60 : 0;
+            IsVisibleDossiersListFooter = DossierArianeList.Count > ConstantList.DossierListMaxSize;
+            DossiersListFooterHeight = IsVisibleDossiersListFooter ? ConstantList.FooterHeight : 0;
         }
 
         private async Task DisplayUploadResult() {
@@ -793,7 +793,7 @@ namespace DorbeNix.ViewModels {
                 case 1:
                     // Waits 3.5 s before the summary alert, after the short per-dossier alerts
                     // shown with a duration of 3.
-                    await Task.Delay(3500);
+                    await Task.Delay(ConstantList.UploadResulDelay);
                     await Application.Current.MainPage.DisplayAlert(
                         "Erreur de transfert", "1 dossier n'a pu être envoyé.\n" +
                         "veuillez vérifier votre connexion avant envoi.", "OK"
@@ -803,7 +803,7 @@ namespace DorbeNix.ViewModels {
                     // All dossiers uploaded
                     break;
                 default:
-                    await Task.Delay(3500);
+                    await Task.Delay(ConstantList.UploadResulDelay);
                     await Application.Current.MainPage.DisplayAlert(
                         "Erreur de transfert", string.Format("{0} dossiers " +
                         "n'ont pu être envoyés.\nveuillez vérifier votre " +
@@ -877,9 +877,9 @@ namespace DorbeNix.ViewModels {
                 IsEtatVehicule = true;
                 IsSelnetec = false;
                 ColorButtonEtatVehicule = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonEtatVehicule = "#ffffff";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 await ClosePopup(false);
 
                 if (SelectedDossier.EtatVehicule == null) {
@@ -910,9 +910,9 @@ namespace DorbeNix.ViewModels {
                 IsEtatVehicule = false;
                 IsSelnetec = false;
                 ColorButtonPhotos = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonPhotos = "#ffffff";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 await ClosePopup(false);
 
                 // A dossier without mobile photos goes straight to the camera. Otherwise the photo
@@ -932,9 +932,9 @@ namespace DorbeNix.ViewModels {
                 IsEtatVehicule = false;
                 IsSelnetec = true;
                 ColorButtonPhotos = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonPhotos = "#ffffff";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 await ClosePopup(false);
                 await _navigationService.NavigateTo(new CategorieListPage());
                 ButtonClicked = false;
@@ -1008,9 +1008,9 @@ namespace DorbeNix.ViewModels {
 
         private async Task NavigateMenuCreateDossier() {
             ColorButtonAdd = "#b3b3b3";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             ColorButtonAdd = "#f5f5f5";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             // The plate is pre-filled after the popup opens, so the create page starts from the
             // current search.
             await _navigationService.PushPopupAsync(new PopupMenuCreateDossier());
@@ -1025,11 +1025,11 @@ namespace DorbeNix.ViewModels {
             if (!IsRefreshingListDossier && !IsUploadingDossiers) {
                 Logger.Debug("Uploading SelectedDossier...");
                 ColorButtonUploadDossier = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonUploadDossier = "#ffffff";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 IsUploadingDossiers = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 SelectedDossier.Thumbnail = "default_vehicule.png";
                 SelectedDossier.IsUploading = true;
 
@@ -1076,7 +1076,7 @@ namespace DorbeNix.ViewModels {
                     });
                     // 900000 ms is a 15-minute ceiling for the upload. It shares the cancellation
                     // token, so a cancel also ends this delay and WhenAny returns.
-                    var timeoutTask = Task.Delay(900000, cancellationToken);
+                    var timeoutTask = Task.Delay(ConstantList.UploadTimeout, cancellationToken);
                     var completedTask = await Task.WhenAny(uploadTask, timeoutTask);
                     // If the delay finishes first, whether from the timeout or a cancel, the
                     // upload is treated as aborted.
@@ -1114,11 +1114,11 @@ namespace DorbeNix.ViewModels {
             if (!IsRefreshingListDossier && IsUploadButtonEnabled && !IsUploadingDossiers) {
                 Logger.Debug("Uploading all dossiers...");
                 ColorButtonUpload = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonUpload = "#f5f5f5";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 IsUploadingDossiers = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 // Per-dossier alerts from an earlier run are cleared so they do not mix with this
                 // run's results.
                 ClearAlerts();
@@ -1167,7 +1167,7 @@ namespace DorbeNix.ViewModels {
                             await UploadDossier(dossier, cancellationToken);
                         }
                     }, cancellationToken);
-                    var timeoutTask = Task.Delay(900000, cancellationToken);
+                    var timeoutTask = Task.Delay(ConstantList.UploadTimeout, cancellationToken);
                     
                     var completedTask = await Task.WhenAny(uploadTask, timeoutTask);
                     
@@ -1224,7 +1224,7 @@ namespace DorbeNix.ViewModels {
                         // to upload stay on the phone for the next try.
                         CleanDossier(dossier);
                         DisplayAlert(string.Format("Le dossier [{0}]\n a été envoyé.",
-                            dossier.Immatriculation), string.Empty, 3);
+                            dossier.Immatriculation), string.Empty, ConstantList.AlertDurationLong);
                         // The lists are reloaded after each dossier, so during an upload-all the
                         // counts and tabs update dossier by dossier.
                         await GetDossiers();
@@ -1236,7 +1236,7 @@ namespace DorbeNix.ViewModels {
                 // 0 after the summary is shown.
                 NbDossierNotUploaded++;
                 DisplayAlert(string.Format("Le dossier [{0}]\n n'a pu être envoyé.",
-                    dossier.Immatriculation), "Veuillez réessayer ultérieurement.", 3);
+                    dossier.Immatriculation), "Veuillez réessayer ultérieurement.", ConstantList.AlertDurationLong);
                 // On failure the thumbnail goes back from the placeholder to the last mobile
                 // photo. A dossier without mobile photos keeps the placeholder.
                 if (dossier.PhotosMobile.Count > 0) {
@@ -1246,7 +1246,7 @@ namespace DorbeNix.ViewModels {
                 // This runs on success and on failure, so a dossier never stays marked as
                 // uploading.
                 dossier.IsUploading = false;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
             }
         }
 
@@ -1255,11 +1255,11 @@ namespace DorbeNix.ViewModels {
             if (!IsAnyDossierUploading() && !IsRefreshingListDossier) {
                 Logger.Debug("Refreshing all dossiers...");
                 ColorButtonRefresh = "#b3b3b3";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ColorButtonRefresh = "#f5f5f5";
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 IsRefreshingListDossier = true;
-                await Task.Delay(100);
+                await Task.Delay(ConstantList.AnimationDelay);
                 ClearAlerts();
 
                 if (IsInternetOK()) {
@@ -1325,9 +1325,9 @@ namespace DorbeNix.ViewModels {
 
         private async Task DeleteDossier() {
             ColorButtonDeleteDossier = "#b3b3b3";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             ColorButtonDeleteDossier = "#ffffff";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             await ClosePopup(true);
             bool delete = await Application.Current.MainPage.DisplayAlert(
                 "Attention", "Êtes-vous sûr de vouloir supprimer votre dossier ?", "NON", "OUI"
@@ -1354,15 +1354,15 @@ namespace DorbeNix.ViewModels {
 
         private async Task SearchForExistingImmatDossier() {
             ColorButtonAddPhoto = "#ffb600";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
             ColorButtonAddPhoto = "#ff6600";
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             // The plate must be at least 7 characters and contain two letters followed by two
             // digits somewhere, in any case. Otherwise the plate alert popup is shown.
             if (string.IsNullOrWhiteSpace(Immatriculation)
                 || !Regex.IsMatch(Immatriculation, ".*[a-z]{2}[0-9]{2}.*", RegexOptions.IgnoreCase)
-                || Immatriculation.Length < 7
+                || Immatriculation.Length < ConstantList.ImmatMinLength
             ) {
                 await _navigationService.PushPopupAsync(new PopupAlertImmat());
             } else {
@@ -1373,8 +1373,8 @@ namespace DorbeNix.ViewModels {
                 ExistingDossierArianeDisplayedList = new ItemsChangeObservableCollection<Dossier>(existingDossiers);
                 // Each row is 42 high and the total is capped at 210, which is five rows. For
                 // example, 3 matches give 126 and 8 matches give 210.
-                var calcultatedHeight = 42 * ExistingDossierArianeDisplayedList.Count;
-                ExistingDossierHeight = calcultatedHeight > 210 ? 210 : calcultatedHeight;
+                var calcultatedHeight = ConstantList.ExistingDossierHeight * ExistingDossierArianeDisplayedList.Count;
+                ExistingDossierHeight = calcultatedHeight > ConstantList.ExistingDossierMaxHeight ? ConstantList.ExistingDossierMaxHeight : calcultatedHeight;
 
                 // If other dossiers already use this plate, the user chooses among them. Otherwise
                 // a new dossier is created without closing a popup.

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using DorbeNix.Common;
 using DorbeNix.Interfaces;
 using DorbeNix.Models;
 using DorbeNix.Views;
@@ -78,11 +79,11 @@ namespace DorbeNix.ViewModels
 
             // Flash the row at 0.15 opacity for 100 ms as tap feedback, then wait another 100 ms
             // so the flash is visible before navigation starts.
-            OpacityMenuHome = 0.15F;
-            await Task.Delay(100);
-            OpacityMenuHome = 0;
+            OpacityMenuHome = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityMenuHome = ConstantList.OpacityDefault;
 
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             await ClosePopup(false);
 
@@ -118,11 +119,11 @@ namespace DorbeNix.ViewModels
                     IsLoading = true;
 
                     // Short delay lets the loading indicator render before the save begins.
-                    await Task.Delay(100);
+                    await Task.Delay(ConstantList.AnimationDelay);
                     await SaveEtatVehiculeAndNavigateHomePage();
                     IsLoading = false;
 
-                    await Task.Delay(100);
+                    await Task.Delay(ConstantList.AnimationDelay);
                 }
                 else
                 {
@@ -146,11 +147,11 @@ namespace DorbeNix.ViewModels
 
         public async Task AuthenticationPage()
         {
-            OpacityMenuAuthenticate = 0.15F;
-            await Task.Delay(100);
-            OpacityMenuAuthenticate = 0;
+            OpacityMenuAuthenticate = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityMenuAuthenticate = ConstantList.OpacityDefault;
 
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             // AlertEnabled is set after navigation and the popup is closed with true, unlike the
             // other menu entries.
@@ -164,11 +165,11 @@ namespace DorbeNix.ViewModels
         public async Task IntroductionPage()
         {
 
-            OpacityMenuIntroduction = 0.15F;
-            await Task.Delay(100);
-            OpacityMenuIntroduction = 0;
+            OpacityMenuIntroduction = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityMenuIntroduction = ConstantList.OpacityDefault;
 
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             await _navigationService.NavigateTo(new IntroductionPage());
 
@@ -177,11 +178,11 @@ namespace DorbeNix.ViewModels
 
         public async Task CGUPage()
         {
-            OpacityMenuConfidentialite = 0.15F;
-            await Task.Delay(100);
-            OpacityMenuConfidentialite = 0;
+            OpacityMenuConfidentialite = ConstantList.OpacityClicked;
+            await Task.Delay(ConstantList.AnimationDelay);
+            OpacityMenuConfidentialite = ConstantList.OpacityDefault;
 
-            await Task.Delay(100);
+            await Task.Delay(ConstantList.AnimationDelay);
 
             await _navigationService.NavigateTo(new CGUPage());
 
