@@ -59,7 +59,7 @@ namespace DorbeNix
 
             // Register Service
             SimpleIoc.Default.Register<IConnectionService, ConnectionService>();
-            SimpleIoc.Default.Register<IPermissionService, PermisssionService>();
+            SimpleIoc.Default.Register<IPermissionService, PermissionService>();
             SimpleIoc.Default.Register<INavigationService, NavigationService>();
             SimpleIoc.Default.Register<IAuthenticationService, AuthenticationService>();
             SimpleIoc.Default.Register<IDossierService, DossierService>();

@@ -48,18 +48,18 @@ namespace DorbeNix.Behaviors
                 }
                 else
                 {
-                    var textWithEmptySpace = text.Replace(" ", "");
-                    if(textWithEmptySpace.Length > ConstantList.KilometrageThousandSplit)
+                    var textWithoutSpace = text.Replace(" ", "");
+                    if(textWithoutSpace.Length > ConstantList.KilometrageThousandSplit)
                     {
-                        var text1 = textWithEmptySpace.Substring(0, textWithEmptySpace.Length - ConstantList.KilometrageThousandSplit);
-                        var text2 = textWithEmptySpace.Substring(textWithEmptySpace.Length - ConstantList.KilometrageThousandSplit);
+                        var thousands = textWithoutSpace.Substring(0, textWithoutSpace.Length - ConstantList.KilometrageThousandSplit);
+                        var lastThreeDigits = textWithoutSpace.Substring(textWithoutSpace.Length - ConstantList.KilometrageThousandSplit);
                         // Setting Text raises TextChanged again; the second pass yields the same
                         // text, so it settles.
-                        element.Text = text1 + " " + text2;
+                        element.Text = thousands + " " + lastThreeDigits;
                     }
                     else
                     {
-                        element.Text = textWithEmptySpace;
+                        element.Text = textWithoutSpace;
                     }
                     
                 }

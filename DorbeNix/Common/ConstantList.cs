@@ -37,7 +37,7 @@ namespace DorbeNix.Common
         public const int AlertDurationShort = 2;
         public const int AlertDurationLong = 3;
         public const int FooterHeight = 60;
-        public const int UploadResulDelay = 3500;
+        public const int UploadResultDelay = 3500;
         public const int ExistingDossierHeight = 42;
         /// <summary>
         /// 210 = 5 × ExistingDossierHeight of 42.

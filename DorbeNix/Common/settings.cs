@@ -36,7 +36,7 @@ namespace DorbeNix.Common
         const string IsAlreadyConnectedAndCGUAcceptedKey = "IsAlreadyConnectedAndCGUAccepted_Key";
         const string IsCGUAcceptedKey = "IsCGUAccepted_Key";
 
-        private static ISettings Appsettings => CrossSettings.Current;
+        private static ISettings AppSettings => CrossSettings.Current;
 
         /// <summary>
         /// Held only in memory, so it is empty again after every process restart, unlike the
@@ -48,14 +48,14 @@ namespace DorbeNix.Common
 
         public static string ArianeUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(ArianeUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(ArianeUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(ArianeUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(ArianeUrlKey), value);
         }
 
         public static string ArianeHiddenUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(ArianeHiddenUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(ArianeHiddenUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(ArianeHiddenUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(ArianeHiddenUrlKey), value);
         }
 
         #endregion
@@ -64,32 +64,32 @@ namespace DorbeNix.Common
 
         public static string Trigramme
         {
-            get => Appsettings.GetValueOrDefault(nameof(TrigrammeKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(TrigrammeKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(TrigrammeKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(TrigrammeKey), value);
         }
 
         public static string CodeGarage
         {
-            get => Appsettings.GetValueOrDefault(nameof(CodeGarageKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(CodeGarageKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(CodeGarageKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(CodeGarageKey), value);
         }
 
         public static string CodeStatus
         {
-            get => Appsettings.GetValueOrDefault(nameof(CodeStatutKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(CodeStatutKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(CodeStatutKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(CodeStatutKey), value);
         }
 
         public static string CodeStatusMessage
         {
-            get => Appsettings.GetValueOrDefault(nameof(CodeStatutMessageKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(CodeStatutMessageKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(CodeStatutMessageKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(CodeStatutMessageKey), value);
         }
 
         public static string ArianeToken
         {
-            get => Appsettings.GetValueOrDefault(nameof(ArianeTokenKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(ArianeTokenKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(ArianeTokenKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(ArianeTokenKey), value);
         }
 
         public static UploadTokenDto UploaderToken
@@ -98,7 +98,7 @@ namespace DorbeNix.Common
             {
                 // A null default tells "never stored" apart from any stored JSON, so a missing
                 // token yields null instead of a deserialize attempt.
-                string tokenString = Appsettings.GetValueOrDefault(nameof(UploaderTokenKey), (string)null);
+                string tokenString = AppSettings.GetValueOrDefault(nameof(UploaderTokenKey), (string)null);
                 if (tokenString != null)
                 {
                     return JsonConvert.DeserializeObject<UploadTokenDto>(tokenString);
@@ -108,38 +108,38 @@ namespace DorbeNix.Common
             }
             // Assigning null stores the JSON text "null", which deserializes back to null, so
             // Clear still makes the getter return null.
-            set => Appsettings.AddOrUpdateValue(nameof(UploaderTokenKey), JsonConvert.SerializeObject(value));
+            set => AppSettings.AddOrUpdateValue(nameof(UploaderTokenKey), JsonConvert.SerializeObject(value));
         }
 
         public static string InitSessionUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(InitSessionUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(InitSessionUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(InitSessionUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(InitSessionUrlKey), value);
         }
 
 
         public static string UploadUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(UploadUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(UploadUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(UploadUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(UploadUrlKey), value);
         }
 
         public static string ResumeUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(ResumeUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(ResumeUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(ResumeUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(ResumeUrlKey), value);
         }
 
         public static string SessionUrl
         {
-            get => Appsettings.GetValueOrDefault(nameof(SessionUrlKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(SessionUrlKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(SessionUrlKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(SessionUrlKey), value);
         }
 
         public static string Login
         {
-            get => Appsettings.GetValueOrDefault(nameof(LoginKey), string.Empty);
-            set => Appsettings.AddOrUpdateValue(nameof(LoginKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(LoginKey), string.Empty);
+            set => AppSettings.AddOrUpdateValue(nameof(LoginKey), value);
 
         }
 
@@ -170,20 +170,20 @@ namespace DorbeNix.Common
 
         public static bool IsConnected
         {
-            get => Appsettings.GetValueOrDefault(nameof(IsConnectedKey), false);
-            set => Appsettings.AddOrUpdateValue(nameof(IsConnectedKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(IsConnectedKey), false);
+            set => AppSettings.AddOrUpdateValue(nameof(IsConnectedKey), value);
         }
 
         public static bool IsAlreadyConnectedAndCGUAccepted
         {
-            get => Appsettings.GetValueOrDefault(nameof(IsAlreadyConnectedAndCGUAcceptedKey), false);
-            set => Appsettings.AddOrUpdateValue(nameof(IsAlreadyConnectedAndCGUAcceptedKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(IsAlreadyConnectedAndCGUAcceptedKey), false);
+            set => AppSettings.AddOrUpdateValue(nameof(IsAlreadyConnectedAndCGUAcceptedKey), value);
         }
 
         public static bool IsCGUAccepted
         {
-            get => Appsettings.GetValueOrDefault(nameof(IsCGUAcceptedKey), false);
-            set => Appsettings.AddOrUpdateValue(nameof(IsCGUAcceptedKey), value);
+            get => AppSettings.GetValueOrDefault(nameof(IsCGUAcceptedKey), false);
+            set => AppSettings.AddOrUpdateValue(nameof(IsCGUAcceptedKey), value);
         }
 
         /// <summary>

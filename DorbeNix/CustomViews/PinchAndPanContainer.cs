@@ -26,9 +26,9 @@ namespace DorbeNix.CustomViews
             this.GestureRecognizers.Add(panGesture);
 
             // Two taps are required, so a single tap leaves the zoom untouched.
-            var singleTapGesture = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
-            singleTapGesture.Tapped += OnTapped;
-            this.GestureRecognizers.Add(singleTapGesture);
+            var doubleTapGesture = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
+            doubleTapGesture.Tapped += OnTapped;
+            this.GestureRecognizers.Add(doubleTapGesture);
         }
 
         void OnPinchUpdated(object sender, PinchGestureUpdatedEventArgs e)

@@ -21,9 +21,9 @@ namespace DorbeNix.CustomViews
             pinchGesture.PinchUpdated += OnPinchUpdated;
             this.GestureRecognizers.Add(pinchGesture);
 
-            var singleTapGesture = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
-            singleTapGesture.Tapped += OnTapped;
-            this.GestureRecognizers.Add(singleTapGesture);
+            var doubleTapGesture = new TapGestureRecognizer { NumberOfTapsRequired = 2 };
+            doubleTapGesture.Tapped += OnTapped;
+            this.GestureRecognizers.Add(doubleTapGesture);
         }
 
         private void OnPinchUpdated(object sender, PinchGestureUpdatedEventArgs e)

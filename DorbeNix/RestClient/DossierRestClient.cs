@@ -76,9 +76,9 @@ namespace DorbeNix.RestClient
 
                 // The server returns a bare JSON array; wrapping it as an object lets it
                 // deserialize into RemoteDossierList.
-                var json_formalized = "{Dossiers :" + json + "}";
+                var wrappedJson = "{Dossiers :" + json + "}";
 
-                var result = JsonConvert.DeserializeObject<RemoteDossierList>(json_formalized);
+                var result = JsonConvert.DeserializeObject<RemoteDossierList>(wrappedJson);
                 results.AddRange(ProcessDossiers(result.Dossiers));
 
             }

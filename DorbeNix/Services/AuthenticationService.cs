@@ -16,9 +16,9 @@ namespace DorbeNix.Services
 
         readonly ILogger Logger = LogManager.GetCurrentClassLogger();
 
-        public AuthenticationService(IAuthenticateRestClient authenticationRestClent, IProduitRestClient produitRestClient)
+        public AuthenticationService(IAuthenticateRestClient authenticationRestClient, IProduitRestClient produitRestClient)
         {
-            _authenticationRestClient = authenticationRestClent;
+            _authenticationRestClient = authenticationRestClient;
             _produitRestClient = produitRestClient;
         }
 

@@ -201,8 +201,8 @@ namespace DorbeNix.Services
             }
 
             var path_thumbnails = System.IO.Path.Combine(path, "thumbnail");
-            var thumbanils = Directory.GetFiles(path_thumbnails);
-            foreach (var file in thumbanils)
+            var thumbnails = Directory.GetFiles(path_thumbnails);
+            foreach (var file in thumbnails)
             {
                 if (Path.GetFileName(file).Equals(photo.Nom))
                 {

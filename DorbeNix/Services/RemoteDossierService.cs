@@ -81,8 +81,8 @@ namespace DorbeNix.Services
 
         private void UpdateDossier(RemoteDossier remoteDossier, Dossier existingDossier)
         {
-            var where = BuildDossier(remoteDossier, existingDossier);
-            _dossierService.UpdateDossier(where);
+            var dossier = BuildDossier(remoteDossier, existingDossier);
+            _dossierService.UpdateDossier(dossier);
 
         }
 

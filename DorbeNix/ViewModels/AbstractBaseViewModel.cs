@@ -48,7 +48,7 @@ namespace DorbeNix.ViewModels
         protected CategoriePhoto _selectedCategorie;
         protected SousCategoriePhoto _selectedSousCategorie;
         protected bool _takingPhoto;
-        protected bool _isIsChangingCategorie;
+        protected bool _isChangingCategorie;
         protected bool _isEtatVehicule;
         protected bool _isSelnetec;
         protected ItemsChangeObservableCollection<CategoriePhoto> _categoriePhotoList;
@@ -181,9 +181,9 @@ namespace DorbeNix.ViewModels
             }
             else if (message.PropertyName.Equals("IsChangingCategorie"))
             {
-                if (_isIsChangingCategorie != message.NewValue)
+                if (_isChangingCategorie != message.NewValue)
                 {
-                    _isIsChangingCategorie = message.NewValue;
+                    _isChangingCategorie = message.NewValue;
                 }
             }
             else if (message.PropertyName.Equals("IsEtatVehicule"))
@@ -354,14 +354,14 @@ namespace DorbeNix.ViewModels
         {
             get
             {
-                return _isIsChangingCategorie;
+                return _isChangingCategorie;
             }
             set
             {
-                bool oldValue = _isIsChangingCategorie;
-                if (_isIsChangingCategorie != value)
+                bool oldValue = _isChangingCategorie;
+                if (_isChangingCategorie != value)
                 {
-                    _isIsChangingCategorie = value;
+                    _isChangingCategorie = value;
 
                     RaisePropertyChanged("IsChangingCategorie", oldValue, value, true);
                 }

@@ -143,9 +143,9 @@ namespace DorbeNix.ViewModels
             get { return new RelayCommand(async () => await ResetHiddenUrl()); }
         }
 
-        public ICommand HiddentTapCommand
+        public ICommand HiddenTapCommand
         {
-            get { return new RelayCommand(async () => await HiddentTap()); }
+            get { return new RelayCommand(async () => await HiddenTap()); }
         }
         #endregion
 
@@ -177,7 +177,7 @@ namespace DorbeNix.ViewModels
             await Task.Run(() => HiddenUrl = EnvironmentList.ArianeUrl);
         }
 
-        private async Task HiddentTap()
+        private async Task HiddenTap()
         {
             await Device.InvokeOnMainThreadAsync(() => NbHiddenTap++);
         }
@@ -205,7 +205,7 @@ namespace DorbeNix.ViewModels
 
                         // When the same credentials already hold a session and the terms were
                         // accepted, the server is not asked again.
-                        if (await AlreadyConnnectedAndCGUAccepted(cancellationToken))
+                        if (await AlreadyConnectedAndCGUAccepted(cancellationToken))
                         {
                             await NavigateFirstPage(true);
                         }
@@ -247,7 +247,7 @@ namespace DorbeNix.ViewModels
                     {
                         _logger.Debug(exception);
                         // Any failure leaves the app signed out so the shortcut in
-                        // AlreadyConnnectedAndCGUAccepted is not taken next time.
+                        // AlreadyConnectedAndCGUAccepted is not taken next time.
                         Settings.IsConnected = false;
 
                         await Application.Current.MainPage.DisplayAlert("Identification impossible", "Veuillez réessayer ultérieurement.", "OK");
@@ -368,7 +368,7 @@ namespace DorbeNix.ViewModels
             Settings.CodeStatusMessage = null;
         }
 
-        private async Task<bool> AlreadyConnnectedAndCGUAccepted(CancellationToken cancellationToken)
+        private async Task<bool> AlreadyConnectedAndCGUAccepted(CancellationToken cancellationToken)
         {
             try
             {

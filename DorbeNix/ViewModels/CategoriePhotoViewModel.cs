@@ -12,15 +12,15 @@ namespace DorbeNix.ViewModels
     public class CategoriePhotoViewModel : AbstractBaseViewModel
     {
         #region VARIABLES
-        private bool _isIsUploadingSelectedDossier;
+        private bool _isUploadingSelectedDossier;
         readonly string _rootFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
         #endregion
 
         #region GETTERS AND SETTERS
         public bool IsUploadingSelectedDossier
         {
-            get => _isIsUploadingSelectedDossier;
-            set => Set(() => IsUploadingSelectedDossier, ref _isIsUploadingSelectedDossier, value);
+            get => _isUploadingSelectedDossier;
+            set => Set(() => IsUploadingSelectedDossier, ref _isUploadingSelectedDossier, value);
         }
 
         /// <summary>
@@ -34,10 +34,10 @@ namespace DorbeNix.ViewModels
                 int nbPhotos1 = 0, nbPhotos2 = 0, nbPhotos3 = 0, nbPhotos4 = 0;
 
                 // Count pictures in every categories
-                foreach (var foto in SelectedDossier.Photos)
+                foreach (var photo in SelectedDossier.Photos)
                 {
                     // Photos whose category id is outside 1 to 4 are counted in no category.
-                    switch (foto.CategorieId)
+                    switch (photo.CategorieId)
                     {
                         case 1:
                             nbPhotos1++;

@@ -190,8 +190,8 @@ namespace DorbeNix.ViewModels
         {
             // DisplayAlert returns true for the accept button, which here is "NON", so false means
             // the user chose "OUI" and the deletion goes ahead.
-            bool delete = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Êtes-vous sûr de vouloir supprimer la photo ?", "NON", "OUI");
-            if (!delete)
+            bool keep = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Êtes-vous sûr de vouloir supprimer la photo ?", "NON", "OUI");
+            if (!keep)
             {
                 _dossierService.DeletePhoto(SelectedDossier, SelectedPhoto);
 
@@ -223,8 +223,8 @@ namespace DorbeNix.ViewModels
         {
             // As in DeletePhoto, "NON" is the accept button, so a false result is the confirmation
             // to clear.
-            bool delete = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Êtes-vous sûr de vouloir supprimer les photos prises pour ce véhicule ?\n\nVos photos sont conservées dans votre galerie", "NON", "OUI");
-            if (!delete)
+            bool keep = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Êtes-vous sûr de vouloir supprimer les photos prises pour ce véhicule ?\n\nVos photos sont conservées dans votre galerie", "NON", "OUI");
+            if (!keep)
             {
                 _dossierService.ClearPhotos(SelectedDossier);
                 SelectedDossier.RefreshNbPhotosByCategorie();
@@ -236,8 +236,8 @@ namespace DorbeNix.ViewModels
         {
             // "NON" is the accept button, so only "OUI" (a false result) clears the sub-category's
             // photos.
-            bool delete = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Etes-vous sûr de vouloir supprimer les photos prises pour cette catégorie ?\n\nVos photos sont conservées dans votre galerie", "NON", "OUI");
-            if (!delete)
+            bool keep = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", "Etes-vous sûr de vouloir supprimer les photos prises pour cette catégorie ?\n\nVos photos sont conservées dans votre galerie", "NON", "OUI");
+            if (!keep)
             {
                 _dossierService.ClearPhotosBySousCategorie(SelectedDossier, sousCategoriePhoto);
                 SelectedDossier.RefreshNbPhotosByCategorie();
@@ -260,9 +260,9 @@ namespace DorbeNix.ViewModels
                 // The previous state is read before every category is collapsed, because the
                 // collapse also resets the selected one; reading it afterwards would always give
                 // false and the category could never be closed.
-                var b = this.SelectedCategorie.Expanded;
+                var wasExpanded = this.SelectedCategorie.Expanded;
                 this.CategoriePhotoList.ForEach(c => c.Expanded = false);
-                this.SelectedCategorie.Expanded = !b;
+                this.SelectedCategorie.Expanded = !wasExpanded;
             });
         }
 

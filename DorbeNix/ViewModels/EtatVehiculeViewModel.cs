@@ -35,8 +35,8 @@ namespace DorbeNix.ViewModels
         // Upload and delete manager
         private bool _isVisibleUploadDossier;
         private bool _isVisibleDeleteEtatVehicule;
-        private bool _isOnlyVisibleUploadEtatVehicule;
-        private bool _isNotOnlyVisibleUploadEtatVehicule;
+        private bool _isVisibleUploadDroiteEtatVehicule;
+        private bool _isVisibleUploadGaucheEtatVehicule;
 
         // For is uploading and is visible upload
         private bool _isUploadingAndIsDossierMobile;
@@ -439,11 +439,11 @@ namespace DorbeNix.ViewModels
         /// </summary>
         public bool IsVisibleUploadDroiteEtatVehicule
         {
-            get => _isOnlyVisibleUploadEtatVehicule;
+            get => _isVisibleUploadDroiteEtatVehicule;
 
             set
             {
-                Set(() => IsVisibleUploadDroiteEtatVehicule, ref _isOnlyVisibleUploadEtatVehicule, value);
+                Set(() => IsVisibleUploadDroiteEtatVehicule, ref _isVisibleUploadDroiteEtatVehicule, value);
             }
         }
 
@@ -452,11 +452,11 @@ namespace DorbeNix.ViewModels
         /// </summary>
         public bool IsVisibleUploadGaucheEtatVehicule
         {
-            get => _isNotOnlyVisibleUploadEtatVehicule;
+            get => _isVisibleUploadGaucheEtatVehicule;
 
             set
             {
-                Set(() => IsVisibleUploadGaucheEtatVehicule, ref _isNotOnlyVisibleUploadEtatVehicule, value);
+                Set(() => IsVisibleUploadGaucheEtatVehicule, ref _isVisibleUploadGaucheEtatVehicule, value);
             }
         }
 
@@ -958,14 +958,14 @@ namespace DorbeNix.ViewModels
         private async Task DeleteEtatVehicule()
         {
             // DisplayAlert returns true for its accept button, and the accept label here is "NON".
-            // So delete is true when the operator taps NON, and the deletion branch runs on
-            // !delete, which means OUI was tapped.
-            bool delete = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Suppression de l'état du véhicule",
+            // So keep is true when the operator taps NON, and the deletion branch runs on
+            // !keep, which means OUI was tapped.
+            bool keep = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Suppression de l'état du véhicule",
                 "Êtes-vous sûr de vouloir supprimer les informations saisies pour ce véhicule ?",
                 "NON", "OUI");
 
             // Si l'opérateur veut supprimer
-            if (!delete)
+            if (!keep)
             {
                 // Supprimer l'entitée de la base de données
                 _etatVehiculeService.DeleteEtatVehicule(SelectedDossier.EtatVehicule);
@@ -1003,13 +1003,13 @@ namespace DorbeNix.ViewModels
             if (SelectedDossier.EtatVehicule != null && SelectedDossier.EtatVehicule.Modified)
             {
                 // The buttons are swapped in the same way as in the delete prompt: "Non" is the
-                // accept button. So save is false when the operator taps "Oui", and that branch is
+                // accept button. So noSave is false when the operator taps "Oui", and that branch is
                 // the one that saves.
-                bool save = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", 
+                bool noSave = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Attention", 
                     "Voulez-vous sauvegarder ?", "Non", "Oui");
 
                 // Si l'opérateur veut sauvegarder
-                if (!save)
+                if (!noSave)
                 {
                     IsLoading = true;
                     await Task.Delay(ConstantList.AnimationDelay);

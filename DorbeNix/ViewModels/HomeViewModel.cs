@@ -37,7 +37,7 @@ namespace DorbeNix.ViewModels {
         private bool _isVisibleMenuCallClient;
         private bool _isVisibleDossiersResultList;
         private bool _isVisibleDossierTabs;
-        private bool _isIsUploadButtonEnabled;
+        private bool _isUploadButtonEnabled;
         private bool _isRefreshingListDossier;
         private int _nbDossierToUpload;
         private ItemsChangeObservableCollection<DossierGroup> _dossierGroupResultList;
@@ -64,7 +64,7 @@ namespace DorbeNix.ViewModels {
         private string _colorDossierMobileTab = "#ffffff";
         private string _searchText;
         private string _immatriculation;
-        private string _clientname;
+        private string _clientName;
         private readonly NLog.ILogger Logger = NLog.LogManager.GetCurrentClassLogger();
 
         public List<Dossier> DossierArianeList = new List<Dossier>();
@@ -277,8 +277,8 @@ namespace DorbeNix.ViewModels {
         }
 
         public bool IsUploadButtonEnabled {
-            get => _isIsUploadButtonEnabled;
-            set => Set(() => IsUploadButtonEnabled, ref _isIsUploadButtonEnabled, value);
+            get => _isUploadButtonEnabled;
+            set => Set(() => IsUploadButtonEnabled, ref _isUploadButtonEnabled, value);
         }
 
         public bool IsRefreshingListDossier {
@@ -419,8 +419,8 @@ namespace DorbeNix.ViewModels {
         }
 
         public string ClientName {
-            get => _clientname;
-            set => Set(() => ClientName, ref _clientname, value);
+            get => _clientName;
+            set => Set(() => ClientName, ref _clientName, value);
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ namespace DorbeNix.ViewModels {
             // back to the tab view.
             if (!string.IsNullOrWhiteSpace(SearchText) && SearchText.Length > 1) {
                 var nbResultDossierMobile = 0;
-                var nbResultDossier = 0;
+                var nbResultDossierAriane = 0;
                 DossierArianeResultList = new DossierGroup() { LongName = "Aucun dossier importé" };
                 DossierMobileResultList = new DossierGroup() { LongName = "Aucun dossier Raltelin Mobile" };
                 HasNoResult = false;
@@ -679,14 +679,14 @@ namespace DorbeNix.ViewModels {
                             nbResultDossierMobile++;
                             DossierMobileResultList.Add(result);
                         } else {
-                            nbResultDossier++;
+                            nbResultDossierAriane++;
                             DossierArianeResultList.Add(result);
                         }
                     }
                 }
 
                 string labelArianeDossier;
-                switch (nbResultDossier) {
+                switch (nbResultDossierAriane) {
                     case 0:
                         labelArianeDossier = "Aucun dossier importé";
                         break;
@@ -713,7 +713,7 @@ namespace DorbeNix.ViewModels {
 
                 // The {0} placeholder takes the count. The zero case has no placeholder, so it
                 // reads "Aucun ..." unchanged.
-                DossierArianeResultList.LongName = string.Format(labelArianeDossier, nbResultDossier);
+                DossierArianeResultList.LongName = string.Format(labelArianeDossier, nbResultDossierAriane);
                 DossierMobileResultList.LongName = string.Format(labelMobileDossier, nbResultDossierMobile);
                 DossierGroupResultList = new ItemsChangeObservableCollection<DossierGroup>() {
                     DossierArianeResultList, DossierMobileResultList
@@ -793,7 +793,7 @@ namespace DorbeNix.ViewModels {
                 case 1:
                     // Waits 3.5 s before the summary alert, after the short per-dossier alerts
                     // shown with a duration of 3.
-                    await Task.Delay(ConstantList.UploadResulDelay);
+                    await Task.Delay(ConstantList.UploadResultDelay);
                     await Application.Current.MainPage.DisplayAlert(
                         "Erreur de transfert", "1 dossier n'a pu être envoyé.\n" +
                         "veuillez vérifier votre connexion avant envoi.", "OK"
@@ -803,7 +803,7 @@ namespace DorbeNix.ViewModels {
                     // All dossiers uploaded
                     break;
                 default:
-                    await Task.Delay(ConstantList.UploadResulDelay);
+                    await Task.Delay(ConstantList.UploadResultDelay);
                     await Application.Current.MainPage.DisplayAlert(
                         "Erreur de transfert", string.Format("{0} dossiers " +
                         "n'ont pu être envoyés.\nveuillez vérifier votre " +
@@ -1329,12 +1329,12 @@ namespace DorbeNix.ViewModels {
             ColorButtonDeleteDossier = "#ffffff";
             await Task.Delay(ConstantList.AnimationDelay);
             await ClosePopup(true);
-            bool delete = await Application.Current.MainPage.DisplayAlert(
+            bool keep = await Application.Current.MainPage.DisplayAlert(
                 "Attention", "Êtes-vous sûr de vouloir supprimer votre dossier ?", "NON", "OUI"
             );
             // The accept button is labelled "NON", so a false result means the user picked "OUI"
             // and the dossier is deleted.
-            if (!delete) {
+            if (!keep) {
                 _dossierService.DeleteDossier(SelectedDossier);
                 DossierMobileList.Remove(SelectedDossier);
                 DossierMobileDisplayedList.Remove(SelectedDossier);
@@ -1373,8 +1373,8 @@ namespace DorbeNix.ViewModels {
                 ExistingDossierArianeDisplayedList = new ItemsChangeObservableCollection<Dossier>(existingDossiers);
                 // Each row is 42 high and the total is capped at 210, which is five rows. For
                 // example, 3 matches give 126 and 8 matches give 210.
-                var calcultatedHeight = ConstantList.ExistingDossierHeight * ExistingDossierArianeDisplayedList.Count;
-                ExistingDossierHeight = calcultatedHeight > ConstantList.ExistingDossierMaxHeight ? ConstantList.ExistingDossierMaxHeight : calcultatedHeight;
+                var calculatedHeight = ConstantList.ExistingDossierHeight * ExistingDossierArianeDisplayedList.Count;
+                ExistingDossierHeight = calculatedHeight > ConstantList.ExistingDossierMaxHeight ? ConstantList.ExistingDossierMaxHeight : calculatedHeight;
 
                 // If other dossiers already use this plate, the user chooses among them. Otherwise
                 // a new dossier is created without closing a popup.

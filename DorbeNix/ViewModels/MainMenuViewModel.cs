@@ -109,12 +109,12 @@ namespace DorbeNix.ViewModels
             if (SelectedDossier.EtatVehicule != null && SelectedDossier.EtatVehicule.Modified)
             {
                 // The buttons are "Non" then "Oui", so DisplayAlert returns true for "Non" and
-                // false for "Oui"; save is therefore true when the user declines saving.
-                var save = await Application.Current.MainPage.DisplayAlert("Attention", "Voulez-vous sauvegarder ?", "Non", "Oui");
+                // false for "Oui"; noSave is therefore true when the user declines saving.
+                var noSave = await Application.Current.MainPage.DisplayAlert("Attention", "Voulez-vous sauvegarder ?", "Non", "Oui");
 
 
                 // User chose "Oui": save, then navigate home under the loading indicator.
-                if (!save)
+                if (!noSave)
                 {
                     IsLoading = true;
 

@@ -16,7 +16,7 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var currentViewmodel = BindingContext as EtatVehiculeViewModel;
+            var currentViewModel = BindingContext as EtatVehiculeViewModel;
 
             if (Settings.IsConnected)
             {
@@ -28,11 +28,11 @@ namespace DorbeNix.Views
             base.OnBackButtonPressed();
 
             // XAML binds this to the Locator's EtatVehiculeViewModel.
-            var currentViewmodel = BindingContext as EtatVehiculeViewModel;
+            var currentViewModel = BindingContext as EtatVehiculeViewModel;
 
             // Returning true stops Xamarin.Forms popping the page; the view model's answer
             // overrides the discarded base result.
-            return currentViewmodel.NavigateBackFromZone();
+            return currentViewModel.NavigateBackFromZone();
         }
     }
 }

@@ -8,11 +8,11 @@ namespace DorbeNix.Services
     /// Each method prompts only when the status is not already Granted. It returns the final
     /// status, which can still be a refusal, so callers must test the result.
     /// </summary>
-    class PermisssionService : IPermissionService
+    class PermissionService : IPermissionService
     {
         private readonly IAccessMediaLocationPermission _accessMediaLocationPermission;
 
-        public PermisssionService(IAccessMediaLocationPermission accessMediaLocationPermission)
+        public PermissionService(IAccessMediaLocationPermission accessMediaLocationPermission)
         {
             _accessMediaLocationPermission = accessMediaLocationPermission;
         }
