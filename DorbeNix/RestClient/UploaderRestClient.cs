@@ -41,15 +41,12 @@ namespace DorbeNix.RestClient
             _flurlClient = _flurlClientFactory.Get(Settings.ArianeUrl.AppendPathSegment("/rest/mobile/refreshUploaderToken"));
             try
             {
-                UploadTokenDto response = await _flurlClient.BaseUrl
+                return await _flurlClient.BaseUrl
                     .WithHeaders(new { jsessionid = Settings.ArianeToken, Accept = "application/json" })
                     .WithTimeout(ConstantList.HttpTimeout)
                     .GetJsonAsync<UploadTokenDto>(
                     cancellationToken: cancellationToken,
                     completionOption: HttpCompletionOption.ResponseContentRead);
-
-                return response;
-
             }
             catch (Exception e)
             {

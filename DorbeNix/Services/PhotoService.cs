@@ -46,8 +46,7 @@ namespace DorbeNix.Services
                     Directory = "Raltelin",
                     ModalPresentationStyle = MediaPickerModalPresentationStyle.OverFullScreen
                 };
-                var mediaFile = await CrossMedia.Current.TakePhotoAsync(storeCameraMediaOptions);
-                return mediaFile;
+                return await CrossMedia.Current.TakePhotoAsync(storeCameraMediaOptions);
             }
             else
             {
@@ -74,8 +73,7 @@ namespace DorbeNix.Services
                     PhotoSize = PhotoSize.Medium,
                     ModalPresentationStyle = MediaPickerModalPresentationStyle.OverFullScreen
                 };
-                MediaFile media = await CrossMedia.Current.PickPhotoAsync(pickMediaOptions);
-                return media;
+                return await CrossMedia.Current.PickPhotoAsync(pickMediaOptions);
             }
             else
             {

@@ -206,7 +206,7 @@ namespace DorbeNix.Services
                         Logger.Debug("Uploading file [{0}]", photo.Nom);
 
                         //On recupere les bytes de la photo
-                        byte[] photoContent = File.ReadAllBytes(photo.Url).ToArray();
+                        byte[] photoContent = File.ReadAllBytes(photo.Url);
 
                         //On envoi la photo a UPLOADER
                         await _uploaderRestClient.UploadFile(photo.Nom, photoContent, uploadSessionDto.Token, cancellationToken);
@@ -238,9 +238,6 @@ namespace DorbeNix.Services
             //On recupere le fichier de controle
             var controlFileDto = uploadSessionDto.Files.Find((file => "DocCtrl.json".Equals(file.Name)));
 
-            //On calcule le chemin du fichier de controle sur la tablette
-            string controlFile = Path.Combine(dossier.Path, "DocCtrl.json");
-
             //On construit le contenu du fichier DocCtrl.json
             string jsonfile = JsonConvert.SerializeObject(dossierToSend, Formatting.Indented, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore });
 
@@ -256,7 +253,7 @@ namespace DorbeNix.Services
                     Logger.Debug("Uploading file [{0}]", "DocCtrl.json");
 
                     //On recupere les bytes du fichier
-                    byte[] controlContent = Encoding.Unicode.GetBytes(jsonfile).ToArray();
+                    byte[] controlContent = Encoding.Unicode.GetBytes(jsonfile);
 
                     //On envoi le fichier a UPLOADER
                     await _uploaderRestClient.UploadFile("DocCtrl.json", controlContent, uploadSessionDto.Token, cancellationToken);

@@ -846,7 +846,7 @@ namespace DorbeNix.ViewModels {
             // The dossier is read back by the Id given on insert, so SelectedDossier is the stored
             // instance. The new folder and the list entries use that instance.
             SelectedDossier = _dossierService.GetDossierById(dossier.Id);
-            var directoryPath = Path.Combine(ConstantList.RootFolder, SelectedDossier.Code.ToString());
+            var directoryPath = Path.Combine(ConstantList.RootFolder, SelectedDossier.Code);
             Directory.CreateDirectory(directoryPath);
             // It is inserted at the top, so the newest mobile dossier appears first in both lists.
             DossierMobileList.Insert(0, SelectedDossier);

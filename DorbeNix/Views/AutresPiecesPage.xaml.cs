@@ -15,11 +15,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var vm = this.BindingContext as EtatVehiculeViewModel;
-
-            if (Settings.IsConnected)
-            {
-            }
         }
 
         protected override bool OnBackButtonPressed()

@@ -18,12 +18,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            if (BindingContext is EtatVehiculeViewModel viewModel)
-            {
-                if (Settings.IsConnected)
-                {
-                }
-            }
         }
 
         protected override bool OnBackButtonPressed()

@@ -14,8 +14,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            DorbeNix.ViewModels.CategoriePhotoViewModel _vm = this.BindingContext as DorbeNix.ViewModels.CategoriePhotoViewModel;
-
             // Size the top and bottom spacer BoxViews to the iOS safe-area insets so the header
             // and footer buttons stay clear of system areas.
             var safeInsets = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();

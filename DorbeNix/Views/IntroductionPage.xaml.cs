@@ -15,9 +15,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            // BindingContext comes from the XAML Locator binding; `as` yields null for any other
-            // type.
-            var vm = this.BindingContext as IntroductionViewModel;
         }
     }
 }

@@ -15,8 +15,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var vm = BindingContext as DossierDetailViewModel;
-
             // Size the spacer bars to the iOS safe-area insets so the coloured header and footer
             // buttons stay clear of system areas.
             var safeArea = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>());

@@ -22,8 +22,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            HomeViewModel vm = BindingContext as HomeViewModel;
-
         }
     }
 }

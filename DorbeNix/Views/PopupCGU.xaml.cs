@@ -19,7 +19,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var ViewModel = this.BindingContext as ViewModels.AuthenticationViewModel;           
         }
     }
 }

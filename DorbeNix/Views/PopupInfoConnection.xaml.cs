@@ -20,7 +20,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            AuthenticationViewModel authenvm = BindingContext as AuthenticationViewModel;
         }
 
     }

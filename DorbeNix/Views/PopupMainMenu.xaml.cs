@@ -25,8 +25,6 @@ namespace DorbeNix.Views
             // Page safe-area padding is turned off so the insets apply only once, through the
             // margin.
             this.On<iOS>().SetUseSafeArea(false);
-
-            var vm = BindingContext as MainMenuViewModel;
         }
     }
 }

@@ -19,7 +19,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            HomeViewModel vm = this.BindingContext as HomeViewModel;
         }
     }
 }

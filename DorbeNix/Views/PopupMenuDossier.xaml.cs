@@ -20,8 +20,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-
-            HomeViewModel x = this.BindingContext as HomeViewModel;
         }
     }
 }

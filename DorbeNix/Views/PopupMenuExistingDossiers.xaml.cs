@@ -18,7 +18,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var homeVM = this.BindingContext as HomeViewModel;
         }
 
         protected override bool OnBackButtonPressed()

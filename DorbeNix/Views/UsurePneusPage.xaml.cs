@@ -13,15 +13,6 @@ namespace DorbeNix.Views {
 
 
         protected override void OnAppearing() {
-
-
-            // Null when the binding context is unset or is not an EtatVehiculeViewModel.
-            EtatVehiculeViewModel evm = this.BindingContext as EtatVehiculeViewModel;
-            
-
-            if (Settings.IsConnected) {
-            }
-            
         }
     }
 }

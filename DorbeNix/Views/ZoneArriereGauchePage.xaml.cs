@@ -15,10 +15,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            EtatVehiculeViewModel vm = BindingContext as EtatVehiculeViewModel;
-            if (Settings.IsConnected)
-            {
-            }
         }
 
         protected override bool OnBackButtonPressed()

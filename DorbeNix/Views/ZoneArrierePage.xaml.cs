@@ -19,10 +19,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            EtatVehiculeViewModel context = this.BindingContext as EtatVehiculeViewModel;
-            if (Settings.IsConnected)
-            {
-            }
         }
         protected override bool OnBackButtonPressed()
         {

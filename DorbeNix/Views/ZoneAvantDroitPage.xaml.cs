@@ -13,10 +13,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var currentContext = (BindingContext as ViewModels.EtatVehiculeViewModel);
-
-            if (Common.Settings.IsConnected) {
-            }
         }
 
         protected override bool OnBackButtonPressed()

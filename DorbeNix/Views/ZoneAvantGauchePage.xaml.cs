@@ -16,11 +16,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            EtatVehiculeViewModel myModel = this.BindingContext as EtatVehiculeViewModel;
-
-            if (Settings.IsConnected)
-            {
-            }
         }
 
         protected override bool OnBackButtonPressed()

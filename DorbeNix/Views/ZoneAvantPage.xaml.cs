@@ -18,11 +18,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var viewModel = BindingContext as EtatVehiculeViewModel;
-
-            if (!Settings.IsConnected)
-            {
-            }
         }
 
 

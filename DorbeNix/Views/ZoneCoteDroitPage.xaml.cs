@@ -19,11 +19,6 @@ namespace DorbeNix.Views
 
 		protected override void OnAppearing()
 		{
-			EtatVehiculeViewModel _viewModel = BindingContext as EtatVehiculeViewModel;
-
-			if (Settings.IsConnected)
-			{
-			}
 		}
 
 		protected override bool OnBackButtonPressed()

@@ -16,11 +16,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var currentViewModel = BindingContext as EtatVehiculeViewModel;
-
-            if (Settings.IsConnected)
-            {
-            }
         }
 
         protected override bool OnBackButtonPressed()

@@ -16,10 +16,6 @@ namespace DorbeNix.Views
 
         protected override void OnAppearing()
         {
-            var v = (BindingContext as EtatVehiculeViewModel);
-            if(Settings.IsConnected)
-            {
-            }
         }
 
         protected override bool OnBackButtonPressed()
