@@ -25,10 +25,10 @@ namespace DorbeNix.Views
 		{
 			base.OnBackButtonPressed ();
 			// BindingContext is set in XAML from the Locator resource.
-			EtatVehiculeViewModel _viewModel = BindingContext as EtatVehiculeViewModel;
+			EtatVehiculeViewModel viewModel = BindingContext as EtatVehiculeViewModel;
 
 			// The view model's result decides whether the hardware back press is consumed here.
-			return _viewModel.NavigateBackFromZone ();
+			return viewModel.NavigateBackFromZone ();
 		}
 	}
 }

@@ -21,10 +21,10 @@ namespace DorbeNix.Views
         protected override bool OnBackButtonPressed()
         {
             base.OnBackButtonPressed();
-            var v = (BindingContext as EtatVehiculeViewModel);
+            var viewModel = (BindingContext as EtatVehiculeViewModel);
             // The view model's result is returned: true tells Xamarin.Forms the back press is
             // handled, blocking default page navigation; false lets it proceed.
-            return v.NavigateBackFromZone();
+            return viewModel.NavigateBackFromZone();
         }
     }
 }
