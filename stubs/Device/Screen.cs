@@ -223,7 +223,7 @@ namespace Phone
             Settle();
         }
 
-        /// <summary>Waits until the main thread is idle and the screen has not changed for a quiet moment.</summary>
+        /// <summary>Waits until the main thread is idle, no queued work waits for a thread and the screen has not changed for a quiet moment.</summary>
         void Settle()
         {
             var clock = Stopwatch.StartNew();
@@ -237,7 +237,8 @@ namespace Phone
                 // The time the user took to answer a file question is not the app's: settling starts over after it.
                 if (questions != Volatile.Read(ref answered)) { questions = Volatile.Read(ref answered); clock.Restart(); changed.Restart(); }
                 if (text != last) { last = text; changed.Restart(); }
-                else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0 && Volatile.Read(ref loadings) == 0) return;
+                // Work the app queued (a page's Task.Run refresh) and no thread has started yet is not quiet either.
+                else if (changed.Elapsed >= Quiet && Volatile.Read(ref requests) == 0 && Volatile.Read(ref loadings) == 0 && ThreadPool.PendingWorkItemCount == 0) return;
                 Thread.Sleep(50);
             }
         }
