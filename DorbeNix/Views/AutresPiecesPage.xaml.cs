@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorbeNix.ViewModels;
-using DorbeNix.Common;
 
 namespace DorbeNix.Views
 {

@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Extensions;
-using DorbeNix.Common;
 using DorbeNix.CustomViews;
 using DorbeNix.Models;
 using DorbeNix.ViewModels;

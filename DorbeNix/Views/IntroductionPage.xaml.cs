@@ -1,5 +1,4 @@
 using DorbeNix.Helpers;
-using DorbeNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using DorbeNix.ViewModels;
 using NLog;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;

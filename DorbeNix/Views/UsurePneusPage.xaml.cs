@@ -1,5 +1,3 @@
-using DorbeNix.Common;
-using DorbeNix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using DorbeNix.Common;
 using DorbeNix.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using Plugin.InputKit.Shared.Controls;

@@ -1,4 +1,3 @@
-using DorbeNix.Common;
 using DorbeNix.Models;
 using DorbeNix.ViewModels;
 using Newtonsoft.Json;

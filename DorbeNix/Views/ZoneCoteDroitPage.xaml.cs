@@ -3,7 +3,6 @@ using System.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DorbeNix.Common;
 using DorbeNix.ViewModels;
 
 

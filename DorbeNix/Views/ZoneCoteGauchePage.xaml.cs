@@ -1,4 +1,3 @@
-using DorbeNix.Common;
 using DorbeNix.ViewModels;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
