@@ -30,10 +30,12 @@ namespace DorbeNix.Behaviors
             if (string.IsNullOrWhiteSpace(element.Text)) return;
 
             var text = element.Text;
+            var textWithoutSpace = text.Replace(" ", "");
 
-            // At most 6 digits fit ("999 999"); the inserted space is not counted, so 7 digits
-            // pasted at once are reverted instead of being formatted to 8 characters again and again.
-            if (text.Replace(" ", "").Length > 6)
+            // At most 6 digits fit ("999 999", 7 characters with the inserted space); the space is
+            // not counted, so 7 digits pasted at once are reverted instead of being formatted to 8
+            // characters again and again.
+            if (textWithoutSpace.Length > ConstantList.KilometrageMaxLength - 1)
             {
                 element.Text = args.OldTextValue;
             }
@@ -48,7 +50,6 @@ namespace DorbeNix.Behaviors
                 }
                 else
                 {
-                    var textWithoutSpace = text.Replace(" ", "");
                     if(textWithoutSpace.Length > ConstantList.KilometrageThousandSplit)
                     {
                         var thousands = textWithoutSpace.Substring(0, textWithoutSpace.Length - ConstantList.KilometrageThousandSplit);
